@@ -1,0 +1,29 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Ultima.Module.Component;
+using Ultima.Map.Environment;
+using Ultima.Map.Geometry;
+using Ultima.Math;
+using Ultima.Exceptions;
+using Ultima.Animations;
+using Ultima.Core;
+using Ultima.Elements;
+using Ultima.EArgs;
+using Microsoft.Xna.Framework.Audio;
+using NoPainNoBrain.Characters;
+using NoPainNoBrain.Source;
+
+namespace NoPainNoBrain.Levels
+{
+    /// <summary>
+    /// Level subclass that adds no state or behaviour of its own; it only gives game levels a
+    /// common type.
+    /// </summary>
+    public class NP_Level : Level
+    {
+        public NP_Level()
+        {
+        }
+    }
+}
