@@ -1,9 +1,7 @@
 using System;
 using Ultima.Characters;
 using Microsoft.Xna.Framework;
-using Ultima.Characters.Hitboxes;
 using Microsoft.Xna.Framework.Graphics;
-using Ultima.Characters.Projectiles;
 using Microsoft.Xna.Framework.Input;
 
 namespace Ultima_Platform
@@ -152,12 +150,12 @@ namespace Ultima_Platform
                             break;
                         // Face left.
                         case -1:
-                            State = State.Left;
+                            State = State.Walk;
                             HDirection = HDirection.Left;
                             break;
                         // Face right.
                         default:
-                            State = State.Right;
+                            State = State.Walk;
                             HDirection = HDirection.Right;
                             break;
                     }
@@ -172,12 +170,12 @@ namespace Ultima_Platform
                             break;
                         // Face left.
                         case -1:
-                            State = State.Left;
+                            State = State.Walk;
                             HDirection = HDirection.Left;
                             break;
                         // Face right.
                         default:
-                            State = State.Right;
+                            State = State.Walk;
                             HDirection = HDirection.Right;
                             break;
                     }

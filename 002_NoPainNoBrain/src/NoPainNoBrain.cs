@@ -1,8 +1,8 @@
 namespace NoPainNoBrain
 {
-    using NoPainNoBrain.Source;
+    using global::NoPainNoBrain.Source;
     using Ultima;
-    using Ultima.Core;
+    using static Ultima.Core;
     using Ultima.Module;
     using Ultima.State;
 

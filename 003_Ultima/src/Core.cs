@@ -77,6 +77,8 @@ namespace Ultima
             graphics.PreferredBackBufferFormat = SurfaceFormat.Color;
             graphics.PreferredDepthStencilFormat = DepthFormat.Depth24;
             graphics.PreferMultiSampling = true;
+            // MonoGame asks for the most samples it knows of; 4 is what the GL here offers.
+            graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount = 4;
 
             #endregion
             #region Low
@@ -202,11 +204,11 @@ namespace Ultima
             }
             
             Core.GTime = gameTime;
-            this.FadePanel.Update();
+            FadePanel.Update();
 
-            this.StateManager.Update();
-            this.InputManager.Update();
-            this.AudioManager.Update();
+            StateManager.Update();
+            InputManager.Update();
+            AudioManager.Update();
             GUI.Update();
             base.Update(gameTime);
         }
@@ -249,8 +251,8 @@ namespace Ultima
             var viewport1 = GraphicsDevice.Viewport;
             rectangle2 = new Rectangle(viewport1.Width / 2 - 1, GraphicsDevice.Viewport.Height / 2 - 1, 2, 2);
 
-            this.StateManager.Debug();
-            this.InputManager.Debug();
+            StateManager.Debug();
+            InputManager.Debug();
             EntityManager.Debug();
 
             SpriteBatch.DrawRect(rectangle, Color.Red, true);

@@ -2,8 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Ultima.Elements;
-using Ultima.Core;
-using Ultima.Content;
+using static Ultima.Core;
 
 namespace NoPainNoBrain.Characters
 {
@@ -58,7 +57,7 @@ namespace NoPainNoBrain.Characters
             if (Status == AxeStatus.ReadyToGo)
                 return;
 
-            PlayerBase p = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
+            Ultima.Characters.PlayerChar p = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
             float rot = 45.0f;
             Vector2 speed = new Vector2(.15f, 0);
 
@@ -87,7 +86,7 @@ namespace NoPainNoBrain.Characters
 
         public void Debug()
         {
-            SpriteBatch.DrawRect(Transformation.CollisionRect, Color.Red, true);
+            Ultima.Core.SpriteBatch.DrawRect(Transformation.CollisionRect, Color.Red, true);
         }
     }
 }

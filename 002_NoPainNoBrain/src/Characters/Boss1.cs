@@ -5,7 +5,7 @@ namespace NoPainNoBrain.Characters
     using Microsoft.Xna.Framework.Graphics;
     using Ultima;
     using Ultima.Characters;
-    using Ultima.Core;
+    using static Ultima.Core;
     using Ultima.Elements;
     using Ultima.EArgs;
     using Ultima_Platform;

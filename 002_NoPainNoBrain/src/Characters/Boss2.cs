@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Ultima;
 using Ultima.Characters;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima_Platform;
 
 namespace NoPainNoBrain.Characters

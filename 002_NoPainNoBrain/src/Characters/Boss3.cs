@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Ultima;
 using Ultima.Characters;
 using Ultima.Elements;
-using Ultima.Core;
+using static Ultima.Core;
 
 using Ultima_Platform;
 

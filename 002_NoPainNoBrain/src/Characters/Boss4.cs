@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Ultima;
 using Ultima.Characters;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.EArgs;
 using Ultima.Elements;
-using Ultima.Graphics;
-using Ultima.VirtualInput;
 using Ultima_Platform;
 namespace NoPainNoBrain.Characters
 {

@@ -3,13 +3,14 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
 using Ultima.Characters;
-using Ultima.Core;
 using Ultima.Elements;
 
 using System;
 
 namespace NoPainNoBrain.Characters
 {
+    using static Ultima.Core;
+
     /// <summary>
     /// Thrown crate with five states. ReadyToGo is idle and hidden. Unbroken flies in an arc.
     /// BackToHim slides back horizontally. Particle lasts one frame and sets up the break. Broken

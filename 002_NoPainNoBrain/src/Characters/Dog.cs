@@ -3,7 +3,7 @@ using Ultima_Platform;
 using Microsoft.Xna.Framework;
 using Ultima.Elements;
 using Microsoft.Xna.Framework.Graphics;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.EArgs;
 using Ultima.Characters;
 

@@ -2,11 +2,10 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Ultima.Elements;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.Characters;
 using Ultima.EArgs;
 using Ultima_Platform;
-using Ultima.Menus.Containers;
 using Ultima;
 
 

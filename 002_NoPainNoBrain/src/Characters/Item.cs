@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Ultima;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.Elements;
 
 namespace NoPainNoBrain.Characters

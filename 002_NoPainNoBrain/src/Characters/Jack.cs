@@ -1,16 +1,14 @@
 using System;
 using System.Collections.Generic;
 using Ultima;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.Characters;
 using Ultima.Elements;
-using Ultima.Helpers;
 using Ultima.EArgs;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Ultima_Platform;
-using NoPainNoBrain.Extensors;
 
 namespace NoPainNoBrain.Characters
 {

@@ -3,9 +3,8 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.Elements;
-using Ultima.Graphics;
 
 #endregion
 
@@ -128,7 +127,7 @@ namespace NoPainNoBrain.Characters
 
         public void Debug()
         {
-            SpriteBatch.DrawRect(Transformation.CollisionRect, Color.Red, true);
+            Ultima.Core.SpriteBatch.DrawRect(Transformation.CollisionRect, Color.Red, true);
         }
 
         #endregion

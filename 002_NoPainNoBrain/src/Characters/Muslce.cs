@@ -1,6 +1,6 @@
 using System;
 using Ultima;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.Characters;
 using Ultima.Elements;
 using Ultima.Module;

@@ -7,13 +7,13 @@ using Microsoft.Xna.Framework.Content;
 using Ultima;
 using Ultima.State;
 using Ultima.Elements;
-using Ultima.Core;
 using Manager = Ultima.Manager;
 using EventArguments = Ultima.EArgs;
-using Constants = Ultima.Constants;
 
 namespace NoPainNoBrain.Source
 {
+    using static Ultima.Core;
+
     public class NP_Dialog : BaseState
     {
         AnimSprite survivor;
@@ -144,7 +144,7 @@ namespace NoPainNoBrain.Source
             background = SharedCManager.Load<Texture2D>("Graphics\\Dialogs\\Level" + gameLevel + "\\background");
             foreground = SharedCManager.Load<Texture2D>("Graphics\\Dialogs\\Level" + gameLevel + "\\foreground");
 
-            FadePanel.FadeIn(Manager.FadeSpeed.Medium);
+            FadePanel.FadeIn(Manager.FadeSpeed.Normal);
 
             base.LoadContent();
         }
@@ -311,7 +311,7 @@ namespace NoPainNoBrain.Source
             // by timer, by the last line or by the check in Update.
             if (!faded)
             {
-                FadePanel.FadeOut(Manager.FadeSpeed.Medium);
+                FadePanel.FadeOut(Manager.FadeSpeed.Normal);
                 faded = true;
                 showDialog = false;
                 playMusic = true;

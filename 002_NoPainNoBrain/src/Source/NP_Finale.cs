@@ -4,10 +4,11 @@ using Microsoft.Xna.Framework.Graphics;
 using Ultima.State;
 using Ultima.Elements;
 using Ultima.EArgs;
-using Ultima.Core;
 
 namespace NoPainNoBrain.Source
 {
+    using static Ultima.Core;
+
     /// <summary>
     /// Ending sequence driven by FinalState and fade callbacks: Wait, walk toward each other,
     /// WaitHug, Hug, Credits, then the next state.

@@ -7,10 +7,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.GamerServices;
-using Ultima.Core;
+using Ultima;
 using Ultima.Module;
 using Ultima.Module.Component;
-using Ultima.Entities;
 using Ultima.Characters;
 using Ultima.Elements;
 using Ultima.Manager;
@@ -19,6 +18,8 @@ using Ultima.EArgs;
 
 namespace NoPainNoBrain.Source
 {
+    using static Ultima.Core;
+
     public class NP_GamePlay : GamePlay2D
     {
         private Scene Scene;
@@ -679,22 +680,22 @@ namespace NoPainNoBrain.Source
             {
                 // When a stage first starts, the music is started once and the state moves on, so
                 // the fade-in is not requested again.
-                if (state == GameState.Started)
+                if (state == GameState.StartFade)
                 {
                     if (Level.Music != string.Empty)
                     {
                         Core.AudioManager.Play(Level.Music);
                     }
 
-                    Core.FadePanel.FadeIn(FadeSpeed.slow);
-                    state = GameState.FadingIn;
+                    Core.FadePanel.FadeIn(FadeSpeed.Slow);
+                    state = GameState.FadeIn;
                 }
 
                 // Jack is fetched from the entity manager every update rather than relying on the
                 // field set elsewhere.
                 Jack = (Jack)Core.EntityManager.Players[Core.InputManager.ControllingPlayer[0].Value];
 
-                if (state == GameState.Intro || state == GameState.FadingIn)
+                if (state == GameState.Intro || state == GameState.FadeIn)
                 {
                     Jack.IsActive = false;
                 }
@@ -704,12 +705,12 @@ namespace NoPainNoBrain.Source
                 // stage.
                 if (!Jack.IsAlive && SubState != SubState.RestartLevel)
                 {
-                    Core.FadePanel.FadeOut(FadeSpeed.normal);
+                    Core.FadePanel.FadeOut(FadeSpeed.Normal);
                     SubState = SubState.RestartLevel;
                     Jack.IsControlled = false;
-                    Jack.VDirection = Ultima.Characters.VDirection.NONE;
-                    Jack.HDirection = Ultima.Characters.HDirection.NONE;
-                    Jack.State = Ultima.Characters.State.IDLE;
+                    Jack.VDirection = Ultima.Characters.VDirection.None;
+                    Jack.HDirection = Ultima.Characters.HDirection.None;
+                    Jack.State = Ultima.Characters.State.Idle;
                 }
 
                 switch (SubState)
@@ -826,7 +827,7 @@ namespace NoPainNoBrain.Source
                                 {
                                     LevelIndex++;
 
-                                    Core.FadePanel.FadeOut(FadeSpeed.normal);
+                                    Core.FadePanel.FadeOut(FadeSpeed.Normal);
                                     Core.AudioManager.Play("exit", Jack.A_Listener, Jack.A_Emitter);
                                     SubState = SubState.EndLevel;
                                     Jack.IsControlled = false;
@@ -1003,9 +1004,9 @@ namespace NoPainNoBrain.Source
                         if (Jack.CurrentAnimation != "idle" && Jack.CurrentAnimation != "jump" && Jack.CurrentAnimation != "kick")
                         {
                             Jack.Stop();
-                            Jack.VDirection = Ultima.Characters.VDirection.NONE;
-                            Jack.HDirection = Ultima.Characters.HDirection.NONE;
-                            Jack.State = Ultima.Characters.State.IDLE;
+                            Jack.VDirection = Ultima.Characters.VDirection.None;
+                            Jack.HDirection = Ultima.Characters.HDirection.None;
+                            Jack.State = Ultima.Characters.State.Idle;
                             Jack.Play("idle");
                         }
                         break;
@@ -1027,9 +1028,9 @@ namespace NoPainNoBrain.Source
                                 if (Jack.CurrentAnimation != "idle" && Jack.CurrentAnimation != "jump" && Jack.CurrentAnimation != "kick")
                                 {
                                     Jack.Stop();
-                                    Jack.VDirection = Ultima.Characters.VDirection.NONE;
-                                    Jack.HDirection = Ultima.Characters.HDirection.NONE;
-                                    Jack.State = Ultima.Characters.State.IDLE;
+                                    Jack.VDirection = Ultima.Characters.VDirection.None;
+                                    Jack.HDirection = Ultima.Characters.HDirection.None;
+                                    Jack.State = Ultima.Characters.State.Idle;
                                     Jack.Play("idle");
                                 }
                             }
@@ -1039,11 +1040,11 @@ namespace NoPainNoBrain.Source
                     // This state lasts one update: it starts the fade-out and moves straight to
                     // EndLevel, so the fade is requested only once.
                     case SubState.BossDialog:
-                        Core.FadePanel.FadeOut(FadeSpeed.normal);
+                        Core.FadePanel.FadeOut(FadeSpeed.Normal);
                         Core.AudioManager.Play("exit", Jack.A_Listener, Jack.A_Emitter);
                         LevelIndex++;
                         SubState = SubState.EndLevel;
-                        state = GameState.FadingOut;
+                        state = GameState.End;
                         break;
                 }
 
@@ -1085,7 +1086,7 @@ namespace NoPainNoBrain.Source
             {
                 base.Draw(); 
                 // The stage icon is shown only while the stage is fading in or playing its intro.
-                if (state == GameState.Intro || state == GameState.FadingIn)
+                if (state == GameState.Intro || state == GameState.FadeIn)
                 {
                     if (Level.Icon != string.Empty)
                     {
@@ -1233,7 +1234,7 @@ namespace NoPainNoBrain.Source
             if (Level.SceneName == string.Empty)
             {
                 Jack.Stop();
-                state = GameState.Playing;
+                state = GameState.Game;
                 SubState = SubState.StartDialog;
                 return;
             }
@@ -1244,19 +1245,19 @@ namespace NoPainNoBrain.Source
                 if (Jack.Transformation.Position.X <= 250)
                 {
 
-                    Jack.State = State.WALK;
-                    Jack.HDirection = Ultima.Characters.HDirection.RIGHT;
-                    Jack.VDirection = Ultima.Characters.VDirection.NONE;
+                    Jack.State = Ultima.Characters.State.Walk;
+                    Jack.HDirection = Ultima.Characters.HDirection.Right;
+                    Jack.VDirection = Ultima.Characters.VDirection.None;
                     Jack.Play("walk");
                     Jack.IsDrawable = true;
                     Jack.InCollision = false;
                     return;
                 }
-                Jack.State = Ultima.Characters.State.IDLE;
-                Jack.HDirection = Ultima.Characters.HDirection.NONE;
-                Jack.VDirection = Ultima.Characters.VDirection.NONE;
+                Jack.State = Ultima.Characters.State.Idle;
+                Jack.HDirection = Ultima.Characters.HDirection.None;
+                Jack.VDirection = Ultima.Characters.VDirection.None;
                 truckSpeed = 0.5f;
-                state = GameState.Playing;
+                state = GameState.Game;
                 SubState = SubState.StartDialog;
                 Jack.Stop();
                 return;
@@ -1335,7 +1336,7 @@ namespace NoPainNoBrain.Source
                 Core.StateManager.ChangeState("finale");
                 Core.StateManager.CurrentState.Initialize();
                 Core.StateManager.CurrentState.LoadContent();
-                state = GameState.FadingIn;
+                state = GameState.FadeIn;
                 SubState = SubState.FadingIn;
                 return;
             }
@@ -1345,12 +1346,12 @@ namespace NoPainNoBrain.Source
             StartLevel(LevelIndex);
             PlayerChar Jack = Core.EntityManager.Players[Core.InputManager.ControllingPlayer[0].Value];
             Jack.IsActive = false;
-            Jack.HDirection = Ultima.Characters.HDirection.NONE;
-            Jack.VDirection = Ultima.Characters.VDirection.NONE;
+            Jack.HDirection = Ultima.Characters.HDirection.None;
+            Jack.VDirection = Ultima.Characters.VDirection.None;
             Jack.Stop();
-            Jack.State = Ultima.Characters.State.IDLE;
-            state = GameState.FadingIn;
-            Core.FadePanel.FadeIn(FadeSpeed.normal);
+            Jack.State = Ultima.Characters.State.Idle;
+            state = GameState.FadeIn;
+            Core.FadePanel.FadeIn(FadeSpeed.Normal);
         }
 
         public override void StartLevel(int levelIndex)

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Ultima.State;
 using Ultima.Elements;
 using Ultima.EArgs;
-using Ultima.Core;
+using static Ultima.Core;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace NoPainNoBrain.Source

@@ -8,10 +8,9 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using Ultima;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.Elements;
 using Ultima.EArgs;
-using Ultima.Script;
 
 
 
@@ -23,7 +22,7 @@ namespace NoPainNoBrain.Source
 	/// "credits", "howtoplay" and "buyscreen". currentMenu must match one of these keys, since
 	/// Update, Draw and the input handlers compare against them.
 	/// </summary>
-	class NP_Menu : Module.MenuScreen
+	class NP_Menu : Ultima.Module.MenuScreen
 	{
 		 #region Fields
 
@@ -476,7 +475,7 @@ namespace NoPainNoBrain.Source
                 return;
 
             if (this.currentMenu == "buyscreen")
-                Game.Exit();
+                Core.Game.Exit();
         }
 
         public override void OnDown(object sender, GPadArgs e)

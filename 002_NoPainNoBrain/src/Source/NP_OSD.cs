@@ -5,10 +5,9 @@ using Microsoft.Xna.Framework.Input;
 
 using Ultima.Elements;
 using Ultima.Module.Component;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.Characters;
 using EventArguments = Ultima.EArgs;
-using Constants = Ultima.Constants;
 
 namespace NoPainNoBrain.Source
 {

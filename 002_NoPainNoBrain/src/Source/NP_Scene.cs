@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.GamerServices;
 
 using Ultima.Module.Component;
 using Ultima.Elements;
-using Ultima.Core;
+using static Ultima.Core;
 
 
 namespace NoPainNoBrain.Source
@@ -115,7 +115,7 @@ namespace NoPainNoBrain.Source
                 BackGrounds[2].Transformation.Position = new Vector2(106, 0f);
             }
 
-            if (moment == SceneMoment.DialogBackgroundIn)
+            if (moment == SceneMoment.PrepareDialog)
             {
                 if (DialogBackGround.Transformation.Scale < 1.0f)
                 {
@@ -143,7 +143,7 @@ namespace NoPainNoBrain.Source
                 }
             }
 
-            if (moment == SceneMoment.DialogBackgroundOut)
+            if (moment == SceneMoment.Ended)
             {
                 if (DialogBackGround.Transformation.Scale > 0)
                 {
@@ -168,9 +168,9 @@ namespace NoPainNoBrain.Source
                 }
             }
 
-            if (moment == SceneMoment.DialogBackgroundIn || moment == SceneMoment.CharacterSpeak)
+            if (moment == SceneMoment.PrepareDialog || moment == SceneMoment.EndDialog)
             {
-                if (moment == SceneMoment.CharacterSpeak)
+                if (moment == SceneMoment.EndDialog)
                 {
                     // Stopping first resets the talk animation so Emily goes back to the still
                     // "notalk" frame between lines.
@@ -181,7 +181,7 @@ namespace NoPainNoBrain.Source
                 Emily.Update();
             }
 
-            if (moment == SceneMoment.CharacterTalk)
+            if (moment == SceneMoment.Dialog)
             {
                 Emily.Play("talk");
                 Emily.Update();
@@ -193,7 +193,7 @@ namespace NoPainNoBrain.Source
         {
             base.Draw();
 
-            if (moment == SceneMoment.DialogBackgroundIn || moment == SceneMoment.CharacterSpeak)
+            if (moment == SceneMoment.PrepareDialog || moment == SceneMoment.EndDialog)
             {
                 // Emily is drawn only once the bubble is at least 0.8 of full size, so she appears
                 // inside an almost open bubble.
@@ -205,7 +205,7 @@ namespace NoPainNoBrain.Source
                 strangeFace.Draw();
             }
 
-            if (moment == SceneMoment.CharacterTalk)
+            if (moment == SceneMoment.Dialog)
             {
                 Emily.Draw();
                 strangeFace.Draw();
@@ -222,7 +222,7 @@ namespace NoPainNoBrain.Source
         {
             // A second call while the bubble is closing or done would restart the shrink, so it is
             // ignored.
-            if (moment == SceneMoment.DialogBackgroundOut || moment == SceneMoment.DialogFinnish)
+            if (moment == SceneMoment.Ended || moment == SceneMoment.SceneEnded)
             {
                 return;
             }
@@ -230,7 +230,7 @@ namespace NoPainNoBrain.Source
             // Any running fade stops before the bubble starts closing.
             FadePanel.StopFade();
             
-            moment = SceneMoment.DialogBackgroundOut;
+            moment = SceneMoment.Ended;
         }
     }
 }

@@ -2,11 +2,10 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using Ultima.Core;
+using static Ultima.Core;
 using Ultima.Elements;
 using Ultima.EArgs;
 using Ultima.Module;
-using Ultima.Effects;
 
 namespace NoPainNoBrain.Source
 {
@@ -75,7 +74,7 @@ namespace NoPainNoBrain.Source
             start.LoadContent();
             trial.LoadContent();
             
-            FadePanel.FadeIn(Ultima.Manager.FadeSpeed.Mid);
+            FadePanel.FadeIn(Ultima.Manager.FadeSpeed.Normal);
 
             base.LoadContent();
         }

@@ -31,5 +31,11 @@ namespace Ultima.Characters
         LeftUp = 2,
         RightDown = 1,
         RightUp = 2,
+        Idle = None,
+        Back = Up,
+        Front = Down,
+        Crouch = Down,
+        Walk = 3,
+        Run = 4,
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Ultima.Characters;
 using Ultima.Elements;
+using Ultima.Enums;
 
 namespace Ultima.Manager
 {

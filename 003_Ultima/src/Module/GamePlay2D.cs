@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Ultima.Characters;
-using Ultima.Collision2D;
 using Ultima.EArgs;
 using Ultima.Elements;
 using Ultima.Enums;
-using Ultima.Medias;
 using Ultima.Module.Component;
 using Ultima.State;
 
