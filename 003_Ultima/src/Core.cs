@@ -265,6 +265,10 @@ namespace Ultima
         /// </summary>
         public static void CManagerUnload()
         {
+            // XNA disposed a sound's instances with it and MonoGame does not, so the music playing
+            // from this content is disposed here, as AudioBank expects.
+            if (Core.AudioManager.BgMusic != null)
+                Core.AudioManager.BgMusic.Dispose();
             Core.SharedCManager.Unload();
             Core.SharedCManager = new ContentManager(Core.ServiceList, "Content");
             Core.SharedCManager.RootDirectory = "Content";

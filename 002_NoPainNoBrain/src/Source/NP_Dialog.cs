@@ -58,7 +58,7 @@ namespace NoPainNoBrain.Source
             faded = false;
             playMusic = true;
 
-            hero = new AnimSprite("jack");
+            hero = new AnimSprite("Jack");
             survivor = new AnimSprite("PNG" + gameLevel);
 
             currentDialog = 0;

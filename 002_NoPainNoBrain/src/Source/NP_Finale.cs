@@ -35,7 +35,7 @@ namespace NoPainNoBrain.Source
         {
             time = TimeSpan.Zero;
             state = FinalState.Wait;
-            hero = new AnimSprite("jack");
+            hero = new AnimSprite("Jack");
             emily = new AnimSprite("PNG5");
             hugAnimation = new AnimSprite("finaleAnim");
             hugAnimation.Transformation.Position = new Vector2(0, 20);
