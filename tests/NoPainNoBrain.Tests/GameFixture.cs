@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -48,6 +49,17 @@ namespace NoPainNoBrain.Tests
             bool reached = false;
             Do(() => { for (int i = 0; i < count && !(reached = condition()); i++) Game.RunOneFrame(); });
             return reached;
+        }
+
+        /// <summary>Reads a non-public field of the object or of a class it derives from.</summary>
+        public static T Field<T>(object target, string name)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (field != null) return (T)field.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
         }
 
         public string State { get { string name = null; Do(() => name = Core.StateManager.CurrentState.Name); return name; } }
