@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Ultima;
@@ -20,10 +21,44 @@ namespace NoPainNoBrain.Tests
         readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
         public global::NoPainNoBrain.NoPainNoBrain Game;
 
-        public GameFixture()
+        // The pad the tests hold buttons on: an SDL virtual game controller in MonoGame's SDL.
+        IntPtr pad;
+        unsafe delegate* unmanaged<IntPtr, int, byte, int> setButton;
+        // The platform's event pump, which Game.Run calls before each frame and RunOneFrame does not.
+        Action pumpEvents;
+
+        public unsafe GameFixture()
         {
             new Thread(() => { foreach (Action action in work.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
-            Do(() => { Game = new global::NoPainNoBrain.NoPainNoBrain(); Game.RunOneFrame(); });
+            Do(() =>
+            {
+                Game = new global::NoPainNoBrain.NoPainNoBrain();
+                object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+                pumpEvents = (Action)platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance).CreateDelegate(typeof(Action), platform);
+
+                IntPtr sdl = NativeLibrary.Load("libSDL2-2.0.so.0", typeof(Game).Assembly, null);
+                var attach = (delegate* unmanaged<int, int, int, int, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickAttachVirtual");
+                var open = (delegate* unmanaged<int, IntPtr>)NativeLibrary.GetExport(sdl, "SDL_JoystickOpen");
+                setButton = (delegate* unmanaged<IntPtr, int, byte, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickSetVirtualButton");
+                pad = open(attach(1, 6, 15, 0));
+                Step();
+            });
+        }
+
+        // Game time still goes 1/60 s a frame, but a frame need not wait for that much real time.
+        static readonly FieldInfo accumulatedTime = typeof(Game).GetField("_accumulatedElapsedTime", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        void Step()
+        {
+            pumpEvents();
+            accumulatedTime.SetValue(Game, Game.TargetElapsedTime);
+            Game.RunOneFrame();
+        }
+
+        /// <summary>Holds or releases an SDL game-controller button (0 A, 1 B, 2 X, 3 Y, 4 Back, 6 Start, 11-14 up, down, left, right) on pad One.</summary>
+        public unsafe void Hold(int button, bool down)
+        {
+            Do(() => setButton(pad, button, (byte)(down ? 1 : 0)));
         }
 
         /// <summary>Runs the action on the game's thread and rethrows what it threw.</summary>
@@ -40,14 +75,14 @@ namespace NoPainNoBrain.Tests
 
         public void Frames(int count)
         {
-            Do(() => { for (int i = 0; i < count; i++) Game.RunOneFrame(); });
+            Do(() => { for (int i = 0; i < count; i++) Step(); });
         }
 
         /// <summary>Steps frames until the condition holds, at most the given count.</summary>
         public bool FramesUntil(Func<bool> condition, int count)
         {
             bool reached = false;
-            Do(() => { for (int i = 0; i < count && !(reached = condition()); i++) Game.RunOneFrame(); });
+            Do(() => { for (int i = 0; i < count && !(reached = condition()); i++) Step(); });
             return reached;
         }
 
