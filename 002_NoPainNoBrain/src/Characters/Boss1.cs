@@ -400,9 +400,9 @@ namespace NoPainNoBrain.Characters
                     // Between 45 and 200 pixels from the player the boss throws, and within 45 it
                     // punches. Beyond 200 it only turns to face the player.
                     if ((Math.Abs(lengthXBetw) > 45) && (Math.Abs(lengthXBetw) < 200)) {
-                        // Throws are held back while the crate is in any other status, so one
-                        // crate is in flight at a time.
-                        if (this.crate.Status != CrateStatus.Unbroken) break;
+                        // Throws are held back until the crate is ready again, so one crate is in
+                        // flight at a time.
+                        if (this.crate.Status != CrateStatus.ReadyToGo) break;
                         this.currentTime += GTime.ElapsedGameTime;
                         if (this.currentTime >= this.attackTime) {
                             this.Play("throw");

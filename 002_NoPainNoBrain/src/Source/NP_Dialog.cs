@@ -110,6 +110,8 @@ namespace NoPainNoBrain.Source
             FadePanel.FadedOut += onFade;
             FadePanel.FadedIn -= onFadeIn;
             FadePanel.FadedIn += onFadeIn;
+            InputManager.Start_Pushed -= onStart;
+            InputManager.Start_Pushed += onStart;
 
             AudioManager.LoadMusic("intro");
             AudioManager.LoadSfx("baloon");

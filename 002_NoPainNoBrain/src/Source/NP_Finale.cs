@@ -164,12 +164,11 @@ namespace NoPainNoBrain.Source
 
                 hugAnimation.Update();
 
-                // After 5 s of hugging a slow fade out begins; the timer is reset so the fade is
-                // requested only once per hug.
-                if (time >= TimeSpan.FromMilliseconds(5000))
+                // After 5 s of hugging a slow fade out begins. It is requested only on the frame
+                // that passes 5 s: the fade lasts longer than 5 s, and a new request restarts it.
+                if (time >= TimeSpan.FromMilliseconds(5000) && time - GTime.ElapsedGameTime < TimeSpan.FromMilliseconds(5000))
                 {
                     FadePanel.FadeOut(Ultima.Manager.FadeSpeed.Slow);
-                    time = TimeSpan.Zero;
                 }
             }
 
