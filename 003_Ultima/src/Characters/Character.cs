@@ -18,7 +18,7 @@ namespace Ultima.Characters
 
     /// <summary>
     /// Several members share values: LeftDown equals Left, RightDown equals Right, and LeftUp and
-    /// RightUp equal Up.
+    /// RightUp equal Up. The pad's names do too: Idle is None, Back is Up, Front and Crouch are Down.
     /// </summary>
     public enum State
     {
