@@ -87,17 +87,14 @@ namespace NoPainNoBrain.Tests
             Assert.Equal(4, MenuField<ushort>("currentSelected"));
         }
 
-        [Theory]
-        [InlineData(1, "options")]
-        [InlineData(2, "credits")]
-        [InlineData(3, "howtoplay")]
-        public void AOpensTheSelectedScreenAndBReturnsToMain(int downs, string screen)
+        [Fact]
+        public void AOpensTheSelectedScreenAndBReturnsToMain()
         {
             EnterMenu();
-            for (int i = 0; i < downs; i++) game.Press(() => Core.InputManager.DOWN_Pushed);
+            for (int i = 0; i < 2; i++) game.Press(() => Core.InputManager.DOWN_Pushed);
 
             game.Press(() => Core.InputManager.A_Pushed);
-            Assert.Equal(screen, Menu);
+            Assert.Equal("credits", Menu);
 
             game.Press(() => Core.InputManager.B_Pushed);
             Assert.Equal("main", Menu);

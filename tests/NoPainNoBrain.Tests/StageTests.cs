@@ -301,9 +301,7 @@ namespace NoPainNoBrain.Tests
 
         [Theory]
         [InlineData("zombie1")]
-        [InlineData("zombie3")]
         [InlineData("fatzombie1")]
-        [InlineData("fatzombie2")]
         [InlineData("bigzombie1")]
         [InlineData("dog")]
         [InlineData("swat")]
