@@ -56,6 +56,5 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public class SignedInEventArgs : EventArgs
     {
-        public SignedInGamer Gamer { get; internal set; }
     }
 }

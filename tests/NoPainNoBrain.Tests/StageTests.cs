@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -6,8 +5,6 @@ using NoPainNoBrain.Characters;
 using NoPainNoBrain.Source;
 using Ultima;
 using Ultima.Characters;
-using Ultima.Elements;
-using Ultima.Module;
 using Ultima.Module.Component;
 using Xunit;
 
@@ -28,7 +25,6 @@ namespace NoPainNoBrain.Tests
         public SubState SubState { get { return GameFixture.Field<SubState>(Play, "SubState"); } }
         public int Index { get { return GameFixture.Field<int>(Play, "LevelIndex"); } }
         public Scene Scene { get { return GameFixture.Field<Scene>(Play, "Scene"); } }
-        public GameState GameState { get { return GameFixture.Field<GameState>(Play, "state"); } }
 
         public void Enter(int index)
         {
