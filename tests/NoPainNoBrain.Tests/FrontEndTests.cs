@@ -1,8 +1,14 @@
+using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Ultima;
+using Ultima.EArgs;
 using Ultima.Elements;
+using Ultima.Manager;
+using Ultima.Module;
 using Xunit;
 
 namespace NoPainNoBrain.Tests
@@ -53,6 +59,69 @@ namespace NoPainNoBrain.Tests
             Assert.True(game.FramesUntil(() => Core.StateManager.CurrentState.Name == "start_screen", 2000));
             game.Frames(2);
             game.Do(() => Assert.Equal(SoundState.Playing, Core.AudioManager.BgMusic.State));
+        }
+
+        [Fact]
+        public void StartDoesNotSkipASlideBuiltUnskippable()
+        {
+            game.Do(() => { Core.StateManager.AddState(new SlideShow("Ultima", "start_screen", false)); Core.StateManager.ChangeState("Ultima"); });
+            game.Frames(2);
+            game.Press(() => Core.InputManager.Start_Pushed);
+            Assert.Equal("Ultima", game.State);
+        }
+
+        [Fact]
+        public void StoppedMusicStaysStopped()
+        {
+            game.Do(() => { Core.AudioManager.LoadMusic("corpse"); Core.AudioManager.Play("corpse"); Core.AudioManager.Stop(); });
+            game.Frames(2);
+            game.Do(() => Assert.Equal(SoundState.Stopped, Core.AudioManager.BgMusic.State));
+        }
+
+        [Fact]
+        public void BlackScreenDrawsTheFadeOpaque()
+        {
+            game.Do(() => Core.FadePanel.BlackScreen());
+            game.Frames(1);
+            game.Do(() =>
+            {
+                Color[] fade = new Color[1];
+                GameFixture.Field<Texture2D>(Core.FadePanel, "fadingTexture").GetData(fade);
+                Assert.NotEqual(FadeState.None, GameFixture.Field<FadeState>(Core.FadePanel, "state"));
+                Assert.Equal(255, fade[0].A);
+                Core.FadePanel.StopFade();
+            });
+        }
+
+        [Fact]
+        public void ATriggerPushesOnceAsItPassesHalfAndReleasesOnceAsItFallsBack()
+        {
+            int pushed = 0, released = 0;
+            EventHandler<GPadArgs> push = (s, e) => pushed++, release = (s, e) => released++;
+            game.Do(() => { Core.InputManager.AddAllPlayers(); Core.InputManager.LTrigger_Pushed += push; Core.InputManager.LTrigger_Released += release; });
+            try
+            {
+                // Squeezed by steps to 0.9, then eased to 0.35 and let go.
+                foreach (short value in new short[] { -26000, -10000, 10000, 26000, 16000, -10000, -32768 })
+                {
+                    game.Axis(4, value);
+                    game.Frames(1);
+                    if (value == 26000) Assert.Equal((1, 0), (pushed, released));
+                }
+                Assert.Equal((1, 1), (pushed, released));
+            }
+            finally { game.Do(() => { Core.InputManager.LTrigger_Pushed -= push; Core.InputManager.LTrigger_Released -= release; }); }
+        }
+
+        [Fact]
+        public void EachPadHandedToTheNextStateTakesASlotOfItsOwnUntilRemoved()
+        {
+            game.Do(() => Core.StateManager.ChangeState("menu", new List<PlayerIndex> { PlayerIndex.One, PlayerIndex.Three }));
+            game.Do(() => Assert.Equal(new PlayerIndex?[] { PlayerIndex.One, PlayerIndex.Three, null, null }, Core.InputManager.ControllingPlayer));
+
+            game.Do(() => Core.InputManager.RemovePlayer(PlayerIndex.Three));
+            game.Do(() => Assert.Equal(new PlayerIndex?[] { PlayerIndex.One, null, null, null }, Core.InputManager.ControllingPlayer));
+            game.Do(() => Core.InputManager.AddAllPlayers());
         }
 
         [Fact]

@@ -24,6 +24,7 @@ namespace NoPainNoBrain.Tests
         // The pad the tests hold buttons on: an SDL virtual game controller in MonoGame's SDL.
         IntPtr pad;
         unsafe delegate* unmanaged<IntPtr, int, byte, int> setButton;
+        unsafe delegate* unmanaged<IntPtr, int, short, int> setAxis;
         // The platform's event pump, which Game.Run calls before each frame and RunOneFrame does not.
         Action pumpEvents;
 
@@ -40,6 +41,7 @@ namespace NoPainNoBrain.Tests
                 var attach = (delegate* unmanaged<int, int, int, int, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickAttachVirtual");
                 var open = (delegate* unmanaged<int, IntPtr>)NativeLibrary.GetExport(sdl, "SDL_JoystickOpen");
                 setButton = (delegate* unmanaged<IntPtr, int, byte, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickSetVirtualButton");
+                setAxis = (delegate* unmanaged<IntPtr, int, short, int>)NativeLibrary.GetExport(sdl, "SDL_JoystickSetVirtualAxis");
                 pad = open(attach(1, 6, 15, 0));
                 Step();
             });
@@ -59,6 +61,12 @@ namespace NoPainNoBrain.Tests
         public unsafe void Hold(int button, bool down)
         {
             Do(() => setButton(pad, button, (byte)(down ? 1 : 0)));
+        }
+
+        /// <summary>Sets an SDL game-controller axis of pad One; the triggers (4 left, 5 right) go from -32768, released, to 32767.</summary>
+        public unsafe void Axis(int axis, short value)
+        {
+            Do(() => setAxis(pad, axis, value));
         }
 
         /// <summary>Runs the action on the game's thread and rethrows what it threw.</summary>

@@ -122,6 +122,8 @@ namespace Ultima.Characters
             Transformation.Position = position;
             lCollision = new List<Elements.AnimSprite>();
             rCollision = new List<Elements.AnimSprite>();
+            A_Emitter = new AudioEmitter();
+            A_Listener = new AudioListener();
             RegisterEvent();
         }
         #endregion Constructor

@@ -94,14 +94,15 @@ namespace Ultima.Characters
         #region Constructor
 
         /// <summary>
-        /// Only this constructor sets HP to 3 and depth 7. The other constructors leave hp at 0 and
-        /// do not create the audio emitter and listener, which Update uses.
+        /// Only this constructor sets HP to 3 and depth 7. The other constructors leave hp at 0.
         /// </summary>
         public PlayerChar()
             : base(string.Empty)
         {
             lCollision = new List<Elements.AnimSprite>();
             rCollision = new List<Elements.AnimSprite>();
+            A_Emitter = new AudioEmitter();
+            A_Listener = new AudioListener();
             Transformation.LayerDpth = 7;
             hp = 3;
             Ammo = 0;
@@ -128,9 +129,11 @@ namespace Ultima.Characters
         public PlayerChar(PlayerIndex index, PlayerChar character)
             : base(character)
         {
-            // The copy shares the collision lists with the source character.
-            lCollision = character.lCollision;
-            rCollision = character.rCollision;
+            // The copy gets collision lists of its own, so its contacts stay apart from the source.
+            lCollision = new List<Elements.AnimSprite>();
+            rCollision = new List<Elements.AnimSprite>();
+            A_Emitter = new AudioEmitter();
+            A_Listener = new AudioListener();
             pIndex = index;
             IsDrawable = character.IsDrawable;
         }
@@ -233,7 +236,7 @@ namespace Ultima.Characters
             
             
 
-            if (ActiveRect != Rectangle.Empty)
+            if (ActiveRect != Rectangle.Empty && Animation != null)
             {
                 int x = 0;
                 int y = 0;

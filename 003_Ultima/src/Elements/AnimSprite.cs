@@ -317,9 +317,8 @@ namespace Ultima.Elements
             }
             Animation = Animations[animation];
             CurrentAnimation = Animation.Name;
-            // Frame 0 starts at index 1 and values out of range go to the last frame. A frame
-            // equal to FramesCount is still accepted, which is one past the last valid index.
-            if (frame <= Animation.FramesCount && frame > 0)
+            // Frame 0 starts at index 1 and values out of range go to the last frame.
+            if (frame < Animation.FramesCount && frame > 0)
             {
                 index = frame;
             }
@@ -350,7 +349,7 @@ namespace Ultima.Elements
             Animation = Animations[animation];
             CurrentAnimation = Animation.Name;
 
-            if (frame <= Animation.FramesCount && frame > 0)
+            if (frame < Animation.FramesCount && frame > 0)
             {
                 index = frame;
             }

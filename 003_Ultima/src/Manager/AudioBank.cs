@@ -94,7 +94,10 @@ namespace Ultima.Manager
 					del.Add(instance);
 
 			foreach (SoundEffectInstance remove in del)
+			{
 				Effects.Remove(remove);
+				remove.Dispose();
+			}
 
 			if (BgMusic != null && !BgMusic.IsDisposed)
 			{
@@ -117,7 +120,10 @@ namespace Ultima.Manager
 		public void Play(string musicName)
 		{
 			if (BgMusic != null && !BgMusic.IsDisposed)
+			{
 				BgMusic.Stop();
+				BgMusic.Dispose();
+			}
 
 			// Throws if the track was not loaded with LoadMusic first. Only one background track
 			// plays, because the previous one is stopped above.
@@ -144,10 +150,16 @@ namespace Ultima.Manager
 			Effects[Effects.Count - 1].Play();
 		}
 
+		/// <summary>
+		/// The stopped track is disposed, so Update does not start it again.
+		/// </summary>
 		public void Stop()
 		{
 			if (BgMusic != null && !BgMusic.IsDisposed)
+			{
 				BgMusic.Stop();
+				BgMusic.Dispose();
+			}
 		}
 		#endregion
 

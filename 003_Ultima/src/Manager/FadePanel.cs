@@ -154,11 +154,11 @@ namespace Ultima.Manager
 
 		public void BlackScreen()
 		{
-			alpha		= 0.0f;
-			fadingTexture.SetData(new[] { new Color(256, 256, 256, 0) });
+			alpha		= 256.0f;
+			fadingTexture.SetData(new[] { new Color(256, 256, 256, 256) });
 
-			state = FadeState.None;
-			toReach		= FadeState.None;
+			state = FadeState.HoldBlack;
+			toReach		= FadeState.HoldBlack;
 		}
 
 		/// <summary>

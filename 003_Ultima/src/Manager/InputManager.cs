@@ -189,7 +189,7 @@ namespace Ultima.Manager
                             if (Back_Released != null ) this.Back_Released(this, new GPadArgs(PIndex));
 
                     //Triggers
-                    if (CurrentState.Triggers.Left != PreviousState.Triggers.Left)
+                    if ((CurrentState.Triggers.Left < .5f) != (PreviousState.Triggers.Left < .5f))
                         if (PreviousState.Triggers.Left < .5f)
                         {
                             if (LTrigger_Pushed != null ) this.LTrigger_Pushed(this, new GPadArgs(PIndex));
@@ -197,7 +197,7 @@ namespace Ultima.Manager
                         else
                             if (LTrigger_Released != null ) this.LTrigger_Released(this, new GPadArgs(PIndex));
 
-                    if (CurrentState.Triggers.Right != PreviousState.Triggers.Right)
+                    if ((CurrentState.Triggers.Right < .5f) != (PreviousState.Triggers.Right < .5f))
                         if (PreviousState.Triggers.Right < .5f)
                         {
                             if (RTrigger_Pushed != null ) this.RTrigger_Pushed(this, new GPadArgs(PIndex));
@@ -242,9 +242,9 @@ namespace Ultima.Manager
 
         public void AddPlayer(PlayerIndex pIndex)
         {
-            // Always overwrites slot 0 whatever pad is given, so only one pad can be assigned this
-            // way.
-            ControllingPlayer[0] = pIndex;
+            // The pad takes the first free slot, unless it already holds one.
+            if (!ControllingPlayer.Contains(pIndex))
+                ControllingPlayer[ControllingPlayer.IndexOf(null)] = pIndex;
         }
 
         public void AddAllPlayers()
@@ -257,8 +257,9 @@ namespace Ultima.Manager
 
         public void RemovePlayer(PlayerIndex pIndex)
         {
-            // Clears slot 0 regardless of the argument.
-            ControllingPlayer[0] = null;
+            // Clears the slot that holds the pad, if any.
+            if (ControllingPlayer.Contains(pIndex))
+                ControllingPlayer[ControllingPlayer.IndexOf(pIndex)] = null;
         }
 
         public void RemoveAllPlayer()

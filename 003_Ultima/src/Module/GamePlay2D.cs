@@ -77,10 +77,12 @@ namespace Ultima.Module
                 int x = (int)CameraTarget.Position.X;
                 int y = (int)CameraTarget.Position.Y;
 
-                // Overrunning either the left or the right edge snaps x to half the view width, so
-                // a target near the right edge also lands at the left end of the level here.
-                if (CameraTarget.Position.X - Camera.ViewRectangle.Width / 2 < 0 || CameraTarget.Position.X + Camera.ViewRectangle.Width / 2 > Level.Width)
+                // Overrunning the left edge snaps x to half the view width, and overrunning the
+                // right edge to the level width less half the view width.
+                if (CameraTarget.Position.X - Camera.ViewRectangle.Width / 2 < 0)
                     x = Camera.ViewRectangle.Width / 2;
+                else if (CameraTarget.Position.X + Camera.ViewRectangle.Width / 2 > Level.Width)
+                    x = Level.Width - Camera.ViewRectangle.Width / 2;
 
                 if (CameraTarget.Position.Y - Camera.ViewRectangle.Height / 2 < 0
                         || CameraTarget.Position.Y + Camera.ViewRectangle.Height / 2 > Level.Height)

@@ -96,7 +96,7 @@ namespace Ultima.Module
 		public override void Draw()
 		{
 			// Skips drawing until the current menu has buttons registered.
-			if (!MenuButtons.ContainsKey(currentMenu))
+			if (currentMenu == null || !MenuButtons.ContainsKey(currentMenu))
 				return;
 
 			foreach (Ultima.Elements.Sprite sprite in GraphicsElement)

@@ -37,7 +37,7 @@ namespace Ultima.Module
 		{
 			this.Name = name;
 			this.NextState = nextState;
-			this.skippable = true;
+			this.skippable = skippable;
 			this.dutation = new TimeSpan(0, 0, 0, 1);
 			this.currentTime = TimeSpan.Zero;
 		}

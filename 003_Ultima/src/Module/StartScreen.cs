@@ -68,6 +68,7 @@ namespace Ultima.Module
 		public override void Dispose()
 		{
 			Core.InputManager.Start_Pushed -= OnStartButton;
+			SignedInGamer.SignedIn -= SignedIn;
 			base.Dispose();
 		}
 

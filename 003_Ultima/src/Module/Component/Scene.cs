@@ -274,6 +274,9 @@ namespace Ultima.Module.Component
 			Core.FadePanel.StopFade();
 			Core.AudioManager.Stop();
 			IsActive = false;
+			// Initialize hooks the fade handlers again for the next run of the scene.
+			Core.FadePanel.FadedIn -= onFadeIn;
+			Core.FadePanel.FadedOut -= onFadeOut;
 
 			if(Ended != null)
 			{
