@@ -4,6 +4,7 @@ using NoPainNoBrain.Characters;
 using NoPainNoBrain.Source;
 using Ultima;
 using Ultima.Characters;
+using Ultima.Manager;
 using Xunit;
 
 namespace NoPainNoBrain.Tests
@@ -100,8 +101,11 @@ namespace NoPainNoBrain.Tests
             Assert.Equal("finale", game.State);
             game.Do(() => Assert.Equal(0, Core.GlobalVariable));
 
+            // The hug and the credits each fade in from the black the last fade-out left.
             Assert.True(game.FramesUntil(() => GameFixture.Field<FinalState>(Core.StateManager.CurrentState, "state") == FinalState.Hug, 3000));
+            game.Do(() => Assert.NotEqual(FadeState.None, GameFixture.Field<FadeState>(Core.FadePanel, "state")));
             Assert.True(game.FramesUntil(() => GameFixture.Field<FinalState>(Core.StateManager.CurrentState, "state") == FinalState.Credits, 1000));
+            game.Do(() => Assert.NotEqual(FadeState.None, GameFixture.Field<FadeState>(Core.FadePanel, "state")));
             Assert.True(game.FramesUntil(() => Core.StateManager.CurrentState.Name == "start_screen", 5000));
         }
     }

@@ -5,6 +5,7 @@ using NoPainNoBrain.Characters;
 using NoPainNoBrain.Source;
 using Ultima;
 using Ultima.Characters;
+using Ultima.EArgs;
 using Ultima.Module.Component;
 using Xunit;
 
@@ -191,6 +192,7 @@ namespace NoPainNoBrain.Tests
             game.Do(() => Assert.Equal("kick", stage.Jack.CurrentAnimation));
             Assert.True(game.FramesUntil(() => stage.Jack.CurrentAnimation == "idle", 120));
             game.Do(() => Assert.Equal(125, stage.Jack.Transformation.Position.Y));
+            game.Do(() => Assert.Equal(System.TimeSpan.FromMilliseconds(30), stage.Jack.Animations["kick"].Duration));
 
             stage.Hold(Stage.Y, 2);
             game.Do(() => Assert.Equal("heavy", stage.Jack.CurrentAnimation));
@@ -212,6 +214,24 @@ namespace NoPainNoBrain.Tests
                 zombie.Initialize();
                 zombie.LoadContent();
                 stage.Jack.GetHit(zombie);
+                Assert.Equal(10, stage.Jack.HP);
+            });
+        }
+
+        [Fact]
+        public void ACrouchPunchDucksTheSwatsShot()
+        {
+            stage.EnterPlaying(7);
+            game.Hold(Stage.Down, true);
+            game.Frames(5);
+            stage.Hold(Stage.X, 2);
+            game.Hold(Stage.Down, false);
+            game.Do(() =>
+            {
+                Assert.Equal("crouch_punch", stage.Jack.CurrentAnimation);
+                // The SWAT's fire strip raises its shot as the animation raises it.
+                EnemyChar swat = Core.EntityManager.Enemy.Single();
+                swat.Animations["fire"].OnStartCondition(swat, new AnimationArgs(swat.Name, swat.Animations["fire"]));
                 Assert.Equal(10, stage.Jack.HP);
             });
         }

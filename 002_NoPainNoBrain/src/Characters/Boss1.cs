@@ -241,6 +241,7 @@ namespace NoPainNoBrain.Characters
             this.crateCounter = 0;
             this.firstTime = true;
             this.HP = 35;
+            this.Transformation.LayerDpth = 5f;
 
             base.Restart();
         }
@@ -567,9 +568,6 @@ namespace NoPainNoBrain.Characters
 
             }
 
-            // The sound is also played at the start of this method, so a hit that lands plays it
-            // twice.
-            AudioManager.Play("heavy_hit", e.A_Listener, e.A_Emitter);
             if (HP <= 0) {
                 this.Play("death");
                 this.State = State.Dead;

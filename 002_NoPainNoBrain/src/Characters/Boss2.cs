@@ -241,6 +241,7 @@ namespace NoPainNoBrain.Characters
 			this.moving = false;
 			this.start = true;
 			this.HP = 35;
+			this.Transformation.LayerDpth = 5f;
 			base.Restart ();
 		}
 
@@ -387,7 +388,7 @@ namespace NoPainNoBrain.Characters
 					} else {
 						this.Transformation.Effects = SpriteEffects.FlipHorizontally;
 					}
-					if (this.CurrentAnimation != "axe" || this.CurrentAnimation != "throw") {
+					if (this.CurrentAnimation != "axe" && this.CurrentAnimation != "throw") {
 						this.Play ("axe");
 						if(fun >=3){
 							this.State = State.Special;
@@ -484,12 +485,10 @@ namespace NoPainNoBrain.Characters
 			// Any hit sends the boss back to Chasing, unless HP has reached zero, in which case
 			// the death branch below overrides this with Dead.
 			this.State = State.Chasing;
-			AudioManager.Play ("heavy_hit", player.A_Listener, player.A_Emitter);
 			if (this.HP <= 0) {
 				base.Play ("death");
 				this.State = State.Dead;
-				// Death raises the layer depth by 3, from 5 to 8, a change that Restart does not
-				// undo.
+				// Death raises the layer depth by 3, from 5 to 8; Restart sets it back to 5.
 				this.Transformation.LayerDpth += 3f;
 			}
 		}

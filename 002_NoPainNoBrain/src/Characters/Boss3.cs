@@ -196,6 +196,7 @@ namespace NoPainNoBrain.Characters {
 			State = State.Chasing;
 			chargeCounter = 0;
 			fatigue = 0;
+			Transformation.LayerDpth = 5f;
 			
 			HP = 35;
 			base.Restart();
@@ -389,7 +390,6 @@ namespace NoPainNoBrain.Characters {
 			}
 			else { Play("hit"); }
 
-			AudioManager.Play("heavy_hit", player.A_Listener, player.A_Emitter);
 			if (HP <= 0) {
 				Play("death");
 				State = State.Dead;

@@ -257,7 +257,11 @@ namespace NoPainNoBrain.Characters
             hitCount = 0;
             Transformation.Position = new Vector2(300, 93);
             Transformation.Effects = SpriteEffects.FlipHorizontally;
+            Transformation.LayerDpth = 5.0f;
             State = State.Waiting;
+            exStatus = ExStatus.Waiting;
+            knife1.Status = knife2.Status = KnifeStatus.ReadyToGo;
+            Animations["last_hit"].Movement = new Vector2(40, 0);
             HP = 35;
             base.Restart();
         }
@@ -622,7 +626,6 @@ namespace NoPainNoBrain.Characters
                 NextAnimation = "last_hit";
                 NextFrame = 5;
             }
-            AudioManager.Play("heavy_hit", p.A_Listener, p.A_Emitter);
 
             // Death is checked last so that it overrides any reaction strip chosen above. Death
             // priority 7 is the highest.

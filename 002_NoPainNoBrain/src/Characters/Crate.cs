@@ -188,7 +188,7 @@ namespace NoPainNoBrain.Characters
                         this.speed -= 0.00007f * GTime.ElapsedGameTime.Milliseconds;
 
                         Vector2 v = new Vector2(this.speed, this.gravity);
-                        float r = 90.0f;
+                        float r = MathHelper.PiOver2;
 
                         if (this.Transformation.Effects != SpriteEffects.None)
                         {

@@ -166,9 +166,7 @@ namespace NoPainNoBrain.Characters
         public override void Draw()
         {
             base.Draw();
-            // Blood only gets a "hit" animation, so this test is never true and the blood is never
-            // drawn.
-            if (blood.CurrentAnimation == "death")
+            if (blood.CurrentAnimation == "hit")
             {
                 blood.Draw();
             }
@@ -182,7 +180,7 @@ namespace NoPainNoBrain.Characters
             PlayerChar player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
             float distance = this.Transformation.Position.X - player.Transformation.Position.X;
 
-            if (blood.CurrentAnimation == "death")
+            if (blood.CurrentAnimation == "hit")
             {
                 blood.Update();
             }
@@ -306,6 +304,8 @@ namespace NoPainNoBrain.Characters
                 player.Ammo--; 
             }
 
+            this.blood.Transformation.Position = new Vector2(player.ActiveRect.X + player.ActiveRect.Width / 2, player.ActiveRect.Y + player.ActiveRect.Height / 2);
+            this.blood.Play("hit");
             this.Play("death");
             this.Transformation.LayerDpth += 3;
             // Clears the bite hitbox so the dying dog cannot hurt the player.

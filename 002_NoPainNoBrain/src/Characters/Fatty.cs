@@ -287,9 +287,9 @@ namespace NoPainNoBrain.Characters
                 this.InCollision = false;
             }
 
-            // Once the player is dead, the fighter drops any chase or attack and goes back to
+            // Once the player is dead, a living fighter drops any chase or attack and goes back to
             // Waiting.
-            if (!player.IsAlive)
+            if (!player.IsAlive && this.State != State.Dead)
             {
                 this.State = State.Waiting;
 

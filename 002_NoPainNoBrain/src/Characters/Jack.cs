@@ -686,13 +686,13 @@ namespace NoPainNoBrain.Characters
                 if ((Transformation.Position.Y > 125))
                 {
 
-                    // On landing, jump and kick are stopped and their movement and duration are
-                    // restored to the jump strip's defaults. backdown keeps only its horizontal
-                    // slide so the knockdown skids along the floor.
+                    // On landing, jump and kick are stopped, their movement is zeroed and the jump
+                    // strip's duration is restored to its default. backdown keeps only its
+                    // horizontal slide so the knockdown skids along the floor.
                     if (CurrentAnimation != "backdown")
                     {
                         Animation.Movement = Vector2.Zero;
-                        Animation.Duration = TimeSpan.FromMilliseconds(150);
+                        Animations["jump"].Duration = TimeSpan.FromMilliseconds(150);
 
                         Stop();
                     }
@@ -868,6 +868,7 @@ namespace NoPainNoBrain.Characters
         private void weapon(object sender, GPadArgs e)
         {
             if (!IsActive || Core.Pause) { return; }
+            if (!IsControlled) { return; }
 
             // Players que controlan a jack
             if (InputManager.ControllingPlayer[0] != e.PlayerIndex || !InputManager.ControllingPlayer[0].HasValue) { return; }
@@ -928,6 +929,7 @@ namespace NoPainNoBrain.Characters
         private void roll(object sender, GPadArgs e)
         {
             if (!IsActive || Core.Pause) { return; }
+            if (!IsControlled) { return; }
 
             // Players que controlan a jack
             if (InputManager.ControllingPlayer[0] != e.PlayerIndex || !InputManager.ControllingPlayer[0].HasValue) { return; }
@@ -1030,8 +1032,8 @@ namespace NoPainNoBrain.Characters
 
             if (Weapon == WeaponType.None)
             {
-                // Restores the strips' authored defaults: 140 ms and no movement for unarmed, 160
-                // ms for armed. This way the next swing starts from known values.
+                // Unarmed, the last frames return to 140 ms with no movement; armed, they slow to
+                // 160 ms. heavyAttackFinish then restores the authored 140 ms for the next swing.
                 e.Sprite.Duration = TimeSpan.FromMilliseconds(140);
                 e.Sprite.Movement = Vector2.Zero;
             }
@@ -1064,16 +1066,16 @@ namespace NoPainNoBrain.Characters
             }
             else
             {
-                e.Sprite.Duration = TimeSpan.FromMilliseconds(160);
+                e.Sprite.Duration = TimeSpan.FromMilliseconds(140);
 
                 if (Weapon == WeaponType.Bat)
                 {
-                    batSprite.Animations["hit"].Duration = TimeSpan.FromMilliseconds(160);
+                    batSprite.Animations["hit"].Duration = TimeSpan.FromMilliseconds(140);
                     batSprite.Stop();
                 }
                 else
                 {
-                    pipeSprite.Animations["hit"].Duration = TimeSpan.FromMilliseconds(160);
+                    pipeSprite.Animations["hit"].Duration = TimeSpan.FromMilliseconds(140);
                     pipeSprite.Stop();
                 }
             }
@@ -1484,10 +1486,8 @@ namespace NoPainNoBrain.Characters
                 }
             }
 
-            // lastDistance holds the value of the last living enemy checked, not the chosen one,
-            // so the shot is skipped whenever that last enemy stands at exactly Jack's X, even if
-            // a target was found.
-            if (distance != 0 && lastDistance != 0)
+            // distance is only non-zero once a target on the facing side was chosen.
+            if (distance != 0)
             {
                 near.GetHit(this);
             }

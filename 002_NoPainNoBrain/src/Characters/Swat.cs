@@ -269,7 +269,7 @@ namespace NoPainNoBrain.Characters
 			
 			base.Draw ();
 			
-			if (blood.CurrentAnimation == "death") {
+			if (blood.CurrentAnimation == "hit") {
 				blood.Draw();
 			}
 		}
@@ -487,6 +487,8 @@ namespace NoPainNoBrain.Characters
 				player.Ammo -=1;
 			}
 			
+			blood.Transformation.Position = new Vector2(player.ActiveRect.X + player.ActiveRect.Width / 2, player.ActiveRect.Y + player.ActiveRect.Height / 2);
+			blood.Play("hit");
 			Play("death");
 			
 			// Raises layer depth so the dying body draws in a different layer from the living
@@ -541,7 +543,7 @@ namespace NoPainNoBrain.Characters
 			PlayerChar player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
 			
 			// The shot hits the player unless the player is crouching.
-			if (player.CurrentAnimation != "crouch" && CurrentAnimation != "crouch_punch") {
+			if (player.CurrentAnimation != "crouch" && player.CurrentAnimation != "crouch_punch") {
 				player.GetHit(this);
 			}
 		}

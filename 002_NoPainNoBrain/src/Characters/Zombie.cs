@@ -370,7 +370,7 @@ namespace NoPainNoBrain.Characters
                         {
                             // Against a standing player it punches high; against a crouching one
                             // it crouches first, then punches low on the next attack tick.
-                            if (player.CurrentAnimation != "crouch" && player.CurrentAnimation != "crouch_attack")
+                            if (player.CurrentAnimation != "crouch" && player.CurrentAnimation != "crouch_punch")
                             {
                                 if (CurrentAnimation == "crouch")
                                 {

@@ -224,14 +224,16 @@ namespace NoPainNoBrain.Source
         {
             if (state == FinalState.WaitHug)
             {
-                // The new stage is entered while the screen is black; it is not faded in here.
+                // The new stage is entered while the screen is black and then faded in.
                 state = FinalState.Hug;
+                FadePanel.FadeIn(Ultima.Manager.FadeSpeed.Slow);
                 return;
             }
 
             if (state == FinalState.Hug)
             {
                 state = FinalState.Credits;
+                FadePanel.FadeIn(Ultima.Manager.FadeSpeed.Slow);
                 return;
             }
 

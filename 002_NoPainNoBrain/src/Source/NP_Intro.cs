@@ -143,9 +143,9 @@ namespace NoPainNoBrain.Source
                     return;
                 }
 
-                // Every background is pinned to (0, -200), which also resets Y, not just X.
+                // Every background is pinned to X -200.
                 foreach (Sprite s in GraphicsElement)
-                    s.Transformation.Position = new Vector2(0, -200);
+                    s.Transformation.Position = new Vector2(-200, 0);
             }
 
             // Scroll speeds are per millisecond: the story rises 0.012 px/ms (12 px per second)

@@ -276,9 +276,8 @@ namespace NoPainNoBrain.Source
 			hero.Animations["disappear"].OnStartCondition -= move;
 			hero.Animations["disappear"].OnEndCondition -= change;
 
-            // Back_Pushed is not detached here, so OnButtonBack can still fire after this screen
-            // is disposed.
             InputManager.X_Pushed -= OnButtonX;
+            InputManager.Back_Pushed -= OnButtonBack;
 
 			base.Dispose();
 		}
@@ -411,10 +410,6 @@ namespace NoPainNoBrain.Source
 					        return;
                         }
 				}
-				
-				// For other main-menu items this call runs, and then the call after the block runs
-				// too, so the base handler fires twice.
-				base.OnButtonA(sender, e);
 			}
 
 			base.OnButtonA(sender, e);
