@@ -119,11 +119,7 @@ namespace Ultima.Manager
 
 		public void Play(string musicName)
 		{
-			if (BgMusic != null && !BgMusic.IsDisposed)
-			{
-				BgMusic.Stop();
-				BgMusic.Dispose();
-			}
+			Stop();
 
 			// Throws if the track was not loaded with LoadMusic first. Only one background track
 			// plays, because the previous one is stopped above.
