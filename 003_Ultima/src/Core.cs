@@ -177,13 +177,12 @@ namespace Ultima
             
             Trial = Content.Load<Texture2D>("Graphics/Sprite/trial");
             
-            SpriteFont debugF = Content.Load<SpriteFont>(@"Fonts//debug");
+            SpriteFont debugF = Content.Load<SpriteFont>("Fonts/debug");
             Fonts.Add("debug", debugF);
 
             EmptyTexture = new Texture2D(Core.SpriteBatch.GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
-            // Channel values above 255 clamp, giving one opaque white pixel used as a fill
-            // texture.
-            EmptyTexture.SetData(new Color[] { new Color(256, 256, 256, 256) });
+            // One opaque white pixel, used as a fill texture.
+            EmptyTexture.SetData(new Color[] { Color.White });
 
             FadePanel.LoadContent();
             StateManager.LoadContent();
@@ -243,20 +242,16 @@ namespace Ultima
 
         protected virtual void Debug()
         {
-            Rectangle rectangle;
-            Rectangle rectangle2;
-            var viewport = GraphicsDevice.Viewport;
-            rectangle = new Rectangle((int)(viewport.Width * 0.05f), (int)(GraphicsDevice.Viewport.Height * 0.05f),
+            Rectangle safeArea = new Rectangle((int)(GraphicsDevice.Viewport.Width * 0.05f), (int)(GraphicsDevice.Viewport.Height * 0.05f),
                             (int)(GraphicsDevice.Viewport.Width * 0.9f), (int)(GraphicsDevice.Viewport.Height * 0.9f));
-            var viewport1 = GraphicsDevice.Viewport;
-            rectangle2 = new Rectangle(viewport1.Width / 2 - 1, GraphicsDevice.Viewport.Height / 2 - 1, 2, 2);
+            Rectangle centre = new Rectangle(GraphicsDevice.Viewport.Width / 2 - 1, GraphicsDevice.Viewport.Height / 2 - 1, 2, 2);
 
             StateManager.Debug();
             InputManager.Debug();
             EntityManager.Debug();
 
-            SpriteBatch.DrawRect(rectangle, Color.Red, true);
-            SpriteBatch.DrawRect(rectangle2, Color.Red, true);
+            SpriteBatch.DrawRect(safeArea, Color.Red, true);
+            SpriteBatch.DrawRect(centre, Color.Red, true);
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace Ultima.Characters
         /// Events are registered here because this constructor runs no Initialize.
         /// </summary>
         public EnemyChar(string name, Vector2 position)
-            : base((Elements.AnimSprite)Core.EntityManager.EnemyDict[name])
+            : base(Core.EntityManager.EnemyDict[name])
         {
             Transformation.Position = position;
             lCollision = new List<Elements.AnimSprite>();
@@ -268,7 +268,7 @@ namespace Ultima.Characters
 
             if (Core.DbPosition)
             {
-                Core.SpriteBatch.DrawString(Core.Fonts["debug"], Name, Transformation.Position - Transformation.Origin - new Vector2(0, 0), Color.GreenYellow);
+                Core.SpriteBatch.DrawString(Core.Fonts["debug"], Name, Transformation.Position - Transformation.Origin, Color.GreenYellow);
                 Core.SpriteBatch.DrawString(Core.Fonts["debug"], "X: " + Transformation.Position.X.ToString("0"), Transformation.Position - Transformation.Origin - new Vector2(0, 40), Color.Crimson);
                 Core.SpriteBatch.DrawString(Core.Fonts["debug"], "Y: " + Transformation.Position.Y.ToString("0"), Transformation.Position - Transformation.Origin - new Vector2(0, 21), Color.Crimson);
             }

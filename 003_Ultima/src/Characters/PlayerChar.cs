@@ -307,7 +307,7 @@ namespace Ultima.Characters
 
             if (Core.DbPosition)
             {
-                Core.SpriteBatch.DrawString(Core.Fonts["debug"], Name, Transformation.Position - Transformation.Origin - new Vector2(0, 0), Color.GreenYellow);
+                Core.SpriteBatch.DrawString(Core.Fonts["debug"], Name, Transformation.Position - Transformation.Origin, Color.GreenYellow);
                 Core.SpriteBatch.DrawString(Core.Fonts["debug"], "X: " + Transformation.Position.X.ToString("0"), Transformation.Position - Transformation.Origin - new Vector2(0, 40), Color.Crimson);
                 Core.SpriteBatch.DrawString(Core.Fonts["debug"], "Y: " + Transformation.Position.Y.ToString("0"), Transformation.Position - Transformation.Origin - new Vector2(0, 21), Color.Crimson);
             }

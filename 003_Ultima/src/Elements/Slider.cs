@@ -37,7 +37,7 @@ namespace Ultima.Elements
         public override void LoadContent()
         {
             // Loaded before base.LoadContent so the bar exists when Draw first runs.
-            bar = Core.SharedCManager.Load<Texture2D>("Graphics//Buttons//option_bar");
+            bar = Core.SharedCManager.Load<Texture2D>("Graphics/Buttons/option_bar");
             base.LoadContent();
         }
 

@@ -165,7 +165,7 @@ namespace Ultima.Manager
 			{
 				if (!BgMusic.IsDisposed)
 				{
-					BgMusic.Volume = System.Convert.ToSingle(Core.Configurations["Music"]) / 100;
+					BgMusic.Volume = Core.Configurations["Music"] / 100f;
 				}
 			}
 		}
@@ -177,7 +177,7 @@ namespace Ultima.Manager
 
 			// Only instances still in Effects get the new volume; ones already removed in Update
 			// keep their old one.
-			float volume = System.Convert.ToSingle(Core.Configurations["Sfx"]) / 100;
+			float volume = Core.Configurations["Sfx"] / 100f;
 
 			foreach (SoundEffectInstance instance in Effects)
 			{

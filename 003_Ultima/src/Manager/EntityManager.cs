@@ -183,7 +183,7 @@ namespace Ultima.Manager
 
             // Every player line is drawn at this same Y, so with more than one player the lines
             // overlap.
-            var idx = 200;
+            var y = 200;
 
             foreach (var player in Players.Values)
             {
@@ -195,7 +195,7 @@ namespace Ultima.Manager
                                             player + " -> X: " + player.Transformation.Position.X.ToString("0") + " Y: " +
                                             player.Transformation.Position.Y.ToString("0") + " - Animation: " +
                                             player.CurrentAnimation,
-                                            new Vector2(25, idx),
+                                            new Vector2(25, y),
                                             Color.Red);
             }
         }

@@ -71,9 +71,6 @@ namespace Ultima.Manager
                 if (ControllingPlayer[u] != null)
                 {
                     PIndex = (PlayerIndex)ControllingPlayer[u];
-                    CurrentState = new GamePadState();
-                    PreviousState = new GamePadState();
-
                     cGamePadState[PIndex] = GamePad.GetState(PIndex);
                     CurrentState = GamePad.GetState(PIndex);
                     PreviousState = pGamePadState[PIndex];

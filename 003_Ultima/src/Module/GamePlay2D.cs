@@ -250,10 +250,7 @@ namespace Ultima.Module
             // makes it finest; the last player checked decides.
             foreach (PlayerIndex player in Core.EntityManager.Players.Keys)
             {
-                GamePadState gps = GamePad.GetState(player);
-                GamePadTriggers triggers = gps.Triggers;
-
-                if (triggers.Left >= .3f)
+                if (GamePad.GetState(player).Triggers.Left >= .3f)
                 {
                     if (GamePad.GetState(player).Triggers.Right >= .3f)
                     {
@@ -345,23 +342,23 @@ namespace Ultima.Module
 
             // Static enemies are registered and added to the entity manager right away;
             // spawn-point enemies are only initialized and loaded here.
-            foreach (EnemyChar enei in Level.StaticEnemy)
+            foreach (EnemyChar enemy in Level.StaticEnemy)
             {
-                enei.RegisterEvent();
-                Core.EntityManager.Enemy.Add(enei);
+                enemy.RegisterEvent();
+                Core.EntityManager.Enemy.Add(enemy);
             }
             
             foreach (SpawnPoint spawns in Level.Enemy.Values)
             {
-                foreach (EnemyChar enei in spawns.LeftSpawn)
+                foreach (EnemyChar enemy in spawns.LeftSpawn)
                 {
-                    enei.Initialize();
-                    enei.LoadContent();
+                    enemy.Initialize();
+                    enemy.LoadContent();
                 }
-                foreach (EnemyChar enei in spawns.RightSpawn)
+                foreach (EnemyChar enemy in spawns.RightSpawn)
                 {
-                    enei.Initialize();
-                    enei.LoadContent();
+                    enemy.Initialize();
+                    enemy.LoadContent();
                 }
             }
 

@@ -16,7 +16,7 @@ namespace Ultima.Module
 	{
 		#region Members
 
-		TimeSpan dutation;
+		TimeSpan duration;
 		TimeSpan currentTime;
 		bool skippable;
 		#endregion
@@ -28,7 +28,7 @@ namespace Ultima.Module
 			this.Name = name;
 			this.skippable = skippable;
 			this.NextState = "start_screen";
-			this.dutation = new TimeSpan(0,0,0,1);
+			this.duration = new TimeSpan(0,0,0,1);
 			this.currentTime = TimeSpan.Zero;
 		}
 
@@ -38,7 +38,7 @@ namespace Ultima.Module
 			this.Name = name;
 			this.NextState = nextState;
 			this.skippable = skippable;
-			this.dutation = new TimeSpan(0, 0, 0, 1);
+			this.duration = new TimeSpan(0, 0, 0, 1);
 			this.currentTime = TimeSpan.Zero;
 		}
 
@@ -48,7 +48,7 @@ namespace Ultima.Module
 			this.Name = "intro";
 			this.NextState = "start_screen";
 			this.skippable = true;
-			this.dutation = new TimeSpan(0, 0, 0, 1);
+			this.duration = new TimeSpan(0, 0, 0, 1);
 			this.currentTime = TimeSpan.Zero;
 		}
 		#endregion

@@ -19,30 +19,24 @@ namespace Ultima.UScript
             switch (script)
             {
                 case "ExitGame":
-                    ExitGame ex = new ExitGame();
-                    ex.Run();
+                    new ExitGame().Run();
                     break;
                 case "ChangeState":
                     // parseArgs goes to the script as given; Run(string) passes an empty string,
                     // which scripts needing a path or index receive unchanged.
-                    ChangeState cs = new ChangeState(parseArgs);
-                    cs.Run();
+                    new ChangeState(parseArgs).Run();
                     break;
                 case "ChangeScreen":
-                    ChangeScreen ch = new ChangeScreen(parseArgs);
-                    ch.Run();
+                    new ChangeScreen(parseArgs).Run();
                     break;
                 case "LoadGame":
-                    LoadGame lg = new LoadGame(parseArgs);
-                    lg.Run();
+                    new LoadGame(parseArgs).Run();
                     break;
                 case "SaveGame":
-                    SaveGame sg = new SaveGame(parseArgs);
-                    sg.Run();
+                    new SaveGame(parseArgs).Run();
                     break;
                 case "ToggleOSD":
-                    ToggleOsd o = new ToggleOsd();
-                    o.Run();
+                    new ToggleOsd().Run();
                     break;
                 default:
                     break;
