@@ -57,7 +57,6 @@ namespace NoPainNoBrain.Characters
             if (Status == AxeStatus.ReadyToGo)
                 return;
 
-            Ultima.Characters.PlayerChar p = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
             float rot = 45.0f;
             Vector2 speed = new Vector2(.15f, 0);
 
@@ -69,7 +68,7 @@ namespace NoPainNoBrain.Characters
             }
 
             // 0.15 px per millisecond, i.e. 150 px per second.
-            Transformation.Position += speed * (float)GTime.ElapsedGameTime.Milliseconds;
+            Transformation.Position += speed * GTime.ElapsedGameTime.Milliseconds;
 
             currentTime += GTime.ElapsedGameTime;
 

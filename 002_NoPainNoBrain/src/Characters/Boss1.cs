@@ -85,139 +85,139 @@ namespace NoPainNoBrain.Characters
             this.blood.Initialize();
 
             // Create Idle state animation
-            Strip idle = new Strip("idle");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 70);
-            idle.Size = 128;
-            idle.RowIndex = 0;
-            idle.FramesCount = 4;
-            idle.Loop = true;
+            Strip strip = new Strip("idle");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 70);
+            strip.Size = 128;
+            strip.RowIndex = 0;
+            strip.FramesCount = 4;
+            strip.Loop = true;
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
             this.SetIdle("idle");
 
             // Create walk animation
-            idle = new Strip("walk");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 70);
-            idle.Size = 128;
-            idle.RowIndex = 1;
-            idle.FramesCount = 4;
-            idle.Priority = 1;
-            idle.Loop = false;
-            idle.Movement = new Vector2(60, 0);
-            idle.StartCollisionFrame = 0;
-            idle.EndCollisionFrame = 5;
-            idle.ActiveRect = new Rectangle(0, 0, 16, 32);
-            idle.ActiveOffset = new Vector2(16, 16);
+            strip = new Strip("walk");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 70);
+            strip.Size = 128;
+            strip.RowIndex = 1;
+            strip.FramesCount = 4;
+            strip.Priority = 1;
+            strip.Loop = false;
+            strip.Movement = new Vector2(60, 0);
+            strip.StartCollisionFrame = 0;
+            strip.EndCollisionFrame = 5;
+            strip.ActiveRect = new Rectangle(0, 0, 16, 32);
+            strip.ActiveOffset = new Vector2(16, 16);
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
 
             // Create punch animation
-            idle = new Strip("punch");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 100);
-            idle.Size = 128;
-            idle.RowIndex = 5;
-            idle.FramesCount = 6;
-            idle.Priority = 2;
-            idle.LayerDepht = 0.4f;
-            idle.Loop = false;
-            idle.HoldLastFrame = false;
-            idle.StartCollisionFrame = 3;
-            idle.EndCollisionFrame = 3;
-            idle.ActiveRect = new Rectangle(0, 0, 15, 15);
-            idle.ActiveOffset = new Vector2(26, 32);
+            strip = new Strip("punch");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 100);
+            strip.Size = 128;
+            strip.RowIndex = 5;
+            strip.FramesCount = 6;
+            strip.Priority = 2;
+            strip.LayerDepht = 0.4f;
+            strip.Loop = false;
+            strip.HoldLastFrame = false;
+            strip.StartCollisionFrame = 3;
+            strip.EndCollisionFrame = 3;
+            strip.ActiveRect = new Rectangle(0, 0, 15, 15);
+            strip.ActiveOffset = new Vector2(26, 32);
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
 
             // Create throw
-            idle = new Strip("throw");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 100);
-            idle.Size = 128;
-            idle.RowIndex = 2;
-            idle.FramesCount = 5;
-            idle.Priority = 2;
-            idle.Loop = false;
-            idle.StartCondition = 4;
-            idle.OnStartCondition -= this.onThrow;
-            idle.OnStartCondition += this.onThrow;
+            strip = new Strip("throw");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 100);
+            strip.Size = 128;
+            strip.RowIndex = 2;
+            strip.FramesCount = 5;
+            strip.Priority = 2;
+            strip.Loop = false;
+            strip.StartCondition = 4;
+            strip.OnStartCondition -= this.onThrow;
+            strip.OnStartCondition += this.onThrow;
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
 
             // Create charge
-            idle = new Strip("charge");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 70);
-            idle.Size = 128;
-            idle.RowIndex = 6;
-            idle.FramesCount = 4;
-            idle.Priority = 4;
-            idle.Loop = false;
-            idle.HoldLastFrame = false;
-            idle.OnFinish -= this.onCharge;
-            idle.OnFinish += this.onCharge;
+            strip = new Strip("charge");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 70);
+            strip.Size = 128;
+            strip.RowIndex = 6;
+            strip.FramesCount = 4;
+            strip.Priority = 4;
+            strip.Loop = false;
+            strip.HoldLastFrame = false;
+            strip.OnFinish -= this.onCharge;
+            strip.OnFinish += this.onCharge;
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
 
             // Create last_charge
-            idle = new Strip("last_charge");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 130);
-            idle.Size = 128;
-            idle.RowIndex = 6;
-            idle.FramesCount = 5;
-            idle.Priority = 4;
-            idle.Loop = false;
-            idle.HoldLastFrame = false;
-            idle.OnFinish -= this.onCharge;
-            idle.OnFinish += this.onCharge;
+            strip = new Strip("last_charge");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 130);
+            strip.Size = 128;
+            strip.RowIndex = 6;
+            strip.FramesCount = 5;
+            strip.Priority = 4;
+            strip.Loop = false;
+            strip.HoldLastFrame = false;
+            strip.OnFinish -= this.onCharge;
+            strip.OnFinish += this.onCharge;
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
 
             // Create crate hit animation
-            idle = new Strip("hit");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 100);
-            idle.Size = 128;
-            idle.RowIndex = 3;
-            idle.FramesCount = 3;
-            idle.Priority = 5;
-            idle.Loop = false;
-            idle.HoldLastFrame = false;
-            idle.OnFinish -= this.activateHit;
-            idle.OnFinish += this.activateHit;
+            strip = new Strip("hit");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 100);
+            strip.Size = 128;
+            strip.RowIndex = 3;
+            strip.FramesCount = 3;
+            strip.Priority = 5;
+            strip.Loop = false;
+            strip.HoldLastFrame = false;
+            strip.OnFinish -= this.activateHit;
+            strip.OnFinish += this.activateHit;
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
 
             // Create hit from the player
-            idle = new Strip("backdown");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 120);
-            idle.Size = 128;
-            idle.RowIndex = 4;
-            idle.FramesCount = 8;
-            idle.Priority = 6;
-            idle.Loop = false;
-            idle.HoldLastFrame = false;
-            idle.Movement = new Vector2(-20, -10);
-            idle.StartCondition = 4;
-            idle.OnFinish -= this.activateHit;
-            idle.OnFinish += this.activateHit;
-            idle.OnPlay -= this.backDown;
-            idle.OnPlay += this.backDown;
-            idle.OnStartCondition -= this.onBackDownFrame;
-            idle.OnStartCondition += this.onBackDownFrame;
+            strip = new Strip("backdown");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 120);
+            strip.Size = 128;
+            strip.RowIndex = 4;
+            strip.FramesCount = 8;
+            strip.Priority = 6;
+            strip.Loop = false;
+            strip.HoldLastFrame = false;
+            strip.Movement = new Vector2(-20, -10);
+            strip.StartCondition = 4;
+            strip.OnFinish -= this.activateHit;
+            strip.OnFinish += this.activateHit;
+            strip.OnPlay -= this.backDown;
+            strip.OnPlay += this.backDown;
+            strip.OnStartCondition -= this.onBackDownFrame;
+            strip.OnStartCondition += this.onBackDownFrame;
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
 
             // Create death
-            idle = new Strip("death");
-            idle.Duration = new TimeSpan(0, 0, 0, 0, 240);
-            idle.Size = 128;
-            idle.RowIndex = 4;
-            idle.FramesCount = 5;
-            idle.Priority = 7;
-            idle.Loop = false;
-            idle.HoldLastFrame = true;
-            idle.Movement = new Vector2(-20, -10);
-            idle.OnPlay -= this.backDown;
-            idle.OnPlay += this.backDown;
+            strip = new Strip("death");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 240);
+            strip.Size = 128;
+            strip.RowIndex = 4;
+            strip.FramesCount = 5;
+            strip.Priority = 7;
+            strip.Loop = false;
+            strip.HoldLastFrame = true;
+            strip.Movement = new Vector2(-20, -10);
+            strip.OnPlay -= this.backDown;
+            strip.OnPlay += this.backDown;
 
-            this.AddAnimation(idle.Name, idle);
+            this.AddAnimation(strip.Name, strip);
 
             this.crate.Initialize();
 
@@ -286,7 +286,7 @@ namespace NoPainNoBrain.Characters
 
         public override void Update()
         {
-            PlayerChar player = (PlayerChar)EntityManager.Players[InputManager.ControllingPlayer[0].Value];
+            PlayerChar player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
             float lengthXBetw = this.Transformation.Position.X - player.Transformation.Position.X;
 
             // Checks if the blood animation is played, if yes, update it
@@ -297,8 +297,7 @@ namespace NoPainNoBrain.Characters
             this.crate.Update();
             // Checks crate and Boss collision
             if (this.crate.Status == CrateStatus.BackToHim) {
-                Rectangle crateRect = this.crate.Transformation.CollisionRect;
-                if (crateRect.Intersects(this.Transformation.CollisionRect)) {
+                if (this.crate.Transformation.CollisionRect.Intersects(this.Transformation.CollisionRect)) {
                     this.crate.Status = CrateStatus.Particle;
                     // The hit goes through GetHit, which returns early unless the boss is in the
                     // Attacking state.
@@ -312,7 +311,7 @@ namespace NoPainNoBrain.Characters
             }
 
             // Checks crate and player
-            if (this.crate.Transformation.CollisionRect.Intersects( ((Sprite)player).Transformation.CollisionRect) && this.crate.Collide) {
+            if (this.crate.Transformation.CollisionRect.Intersects( player.Transformation.CollisionRect) && this.crate.Collide) {
                 this.crate.Status = CrateStatus.Particle;
                 player.GetHit(this);
                 this.crate.Collide = false;
@@ -341,7 +340,7 @@ namespace NoPainNoBrain.Characters
                     // at 16 ms that adds 1.6 a frame, turning the upward knockback into a fall.
                     if (this.Animation.Movement.Y != 0) {
                         this.Animation.Movement += Vector2.UnitY * 0.1f
-                            * (float)GTime.ElapsedGameTime.Milliseconds;
+                            * GTime.ElapsedGameTime.Milliseconds;
                     }
                 }
 
@@ -450,8 +449,8 @@ namespace NoPainNoBrain.Characters
         /// <summary>
         /// Defines when the boss takes a hit
         /// </summary>
-        /// <param name="e"></param>
-        public override void GetHit(PlayerChar e)
+        /// <param name="player"></param>
+        public override void GetHit(PlayerChar player)
         {
             // Hits land only while Attacking, so the boss cannot be hurt while walking, charging
             // or dead.
@@ -462,7 +461,7 @@ namespace NoPainNoBrain.Characters
 
             // Any hit resets the charge sequence counter.
             this.chargeCounter = 0;
-            AudioManager.Play("heavy_hit", e.A_Listener, e.A_Emitter);
+            AudioManager.Play("heavy_hit", player.A_Listener, player.A_Emitter);
 
             if (this.State == State.Attacking) {
                 // Checks if the crate is hit instead of the boss body
@@ -523,8 +522,8 @@ namespace NoPainNoBrain.Characters
                 }
                 else {
                     if (this.HP > 0) {
-                        this.blood.Transformation.Position = new Vector2(e.ActiveRect.X + e.ActiveRect.Width / 2,
-                            e.ActiveRect.Y + e.ActiveRect.Height / 2);
+                        this.blood.Transformation.Position = new Vector2(player.ActiveRect.X + player.ActiveRect.Width / 2,
+                            player.ActiveRect.Y + player.ActiveRect.Height / 2);
                         this.blood.Play("hit");
                         this.HP -= 1;
                     }
@@ -537,24 +536,24 @@ namespace NoPainNoBrain.Characters
                     else {
                         this.toReach = 465;
                     }
-                    if (this.Transformation.Position.X < e.Transformation.Position.X) {
+                    if (this.Transformation.Position.X < player.Transformation.Position.X) {
                         this.Transformation.Effects = SpriteEffects.None;
                     }
                     else {
                         this.Transformation.Effects = SpriteEffects.FlipHorizontally;
                     }
-                    if (e.CurrentAnimation == "crouch_punch") {
+                    if (player.CurrentAnimation == "crouch_punch") {
                         this.Play("hit");
                     }
-                    else if (e.CurrentAnimation == "kick" || e.CurrentAnimation == "melee" || e.CurrentAnimation == "heavy") {
+                    else if (player.CurrentAnimation == "kick" || player.CurrentAnimation == "melee" || player.CurrentAnimation == "heavy") {
                         // A melee hit costs one more HP on top of the 1 above and uses up one of
                         // the player's ammo.
-                        if (e.CurrentAnimation == "melee") {
+                        if (player.CurrentAnimation == "melee") {
                             if (this.HP > 0) {
                                 this.HP -= 1;
                             }
 
-                            e.Ammo--;
+                            player.Ammo--;
                         }
 
                         this.Play("backdown");
@@ -638,10 +637,10 @@ namespace NoPainNoBrain.Characters
             this.crate.Transformation.Position = this.Transformation.Position;
             this.crate.Transformation.Effects = this.Transformation.Effects;
 
-            float player = this.Transformation.Position.X
-                                - ((Sprite)EntityManager.Players[InputManager.ControllingPlayer[0].Value]).Transformation.Position.X;
-            this.crate.Force = Math.Abs(player) / 140;
-            this.crate.gravity = (-0.12f * (Math.Abs(player) / 150));
+            float distance = this.Transformation.Position.X
+                                - EntityManager.Players[InputManager.ControllingPlayer[0].Value].Transformation.Position.X;
+            this.crate.Force = Math.Abs(distance) / 140;
+            this.crate.gravity = (-0.12f * (Math.Abs(distance) / 150));
 
             this.crate.Collide = true;
         }

@@ -21,7 +21,7 @@ namespace NoPainNoBrain.Characters
 		int toReach;
 		bool moving;
 		bool start;
-		int fun;
+		int attackCount;
 		public Boss2 () : base("boss2") { }
 
 		public Boss2(string name, Vector2 position) : base(name, position) { }
@@ -45,184 +45,184 @@ namespace NoPainNoBrain.Characters
 			health.Transformation.Position = new Vector2 (101, 190);
 			Ultima.Core.GUI.AddGeneric ("boss2", health);
 			this.blood = new Ultima.Elements.AnimSprite ("blood");
-			Ultima.Elements.Strip Blood = new Ultima.Elements.Strip ("hit");
-			Blood.Duration = new TimeSpan (0, 0, 0, 0, 35);
-			Blood.Size = 32;
-			Blood.RowIndex = 0;
-			Blood.FramesCount = 7;
-			Blood.OverwriteSameAnim = true;
-			Blood.Loop = false;
+			Ultima.Elements.Strip bloodHit = new Ultima.Elements.Strip ("hit");
+			bloodHit.Duration = new TimeSpan (0, 0, 0, 0, 35);
+			bloodHit.Size = 32;
+			bloodHit.RowIndex = 0;
+			bloodHit.FramesCount = 7;
+			bloodHit.OverwriteSameAnim = true;
+			bloodHit.Loop = false;
 			this.blood.Ground = 160;
 			this.blood.SetIdle(string.Empty);
-			this.blood.AddAnimation(Blood.Name, Blood);
+			this.blood.AddAnimation(bloodHit.Name, bloodHit);
 			this.blood.Transformation.Origin = new Vector2(16, 16);
 			this.blood.Transformation.Size = 32;
 			this.blood.Transformation.LayerDpth = 4f;
 			this.blood.Initialize();
-			Ultima.Elements.Strip idle = new Ultima.Elements.Strip ("idle");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 70);
-			idle.Size = 128;
-			idle.RowIndex = 0;
-			idle.FramesCount = 1;
-			idle.Loop = true;
-			this.AddAnimation (idle.Name, idle);
-			this.SetIdle (idle.Name);
-			idle = new Ultima.Elements.Strip ("lol");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 100);
-			idle.Size = 128;
-			idle.Priority = 1;
-			idle.RowIndex = 0;
-			idle.FramesCount = 8;
-			idle.Loop = false;
-			this.AddAnimation (idle.Name, idle);
+			Ultima.Elements.Strip strip = new Ultima.Elements.Strip ("idle");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 70);
+			strip.Size = 128;
+			strip.RowIndex = 0;
+			strip.FramesCount = 1;
+			strip.Loop = true;
+			this.AddAnimation (strip.Name, strip);
+			this.SetIdle (strip.Name);
+			strip = new Ultima.Elements.Strip ("lol");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 100);
+			strip.Size = 128;
+			strip.Priority = 1;
+			strip.RowIndex = 0;
+			strip.FramesCount = 8;
+			strip.Loop = false;
+			this.AddAnimation (strip.Name, strip);
 			this.SetIdle ("idle");
-			idle = new Ultima.Elements.Strip ("start_walk");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 200);
-			idle.Size = 128;
-			idle.RowIndex = 1;
-			idle.FramesCount = 1;
-			idle.Priority = 1;
-			idle.Loop = false;
-			idle.Movement = new Vector2 (0,0);
+			strip = new Ultima.Elements.Strip ("start_walk");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 200);
+			strip.Size = 128;
+			strip.RowIndex = 1;
+			strip.FramesCount = 1;
+			strip.Priority = 1;
+			strip.Loop = false;
+			strip.Movement = Vector2.Zero;
 			// Handlers are detached before being attached throughout, so calling Initialize again
 			// does not stack duplicate subscriptions.
-			idle.OnFinish -= startWalk;
-			idle.OnFinish += startWalk;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("walk");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 150);
-			idle.Size = 128;
-			idle.RowIndex = 1;
-			idle.FramesCount = 8;
-			idle.Priority = 1;
-			idle.Loop = false;
-			idle.Movement = new Vector2 (20,0);
-			idle.OnFinish -= startWalk;
-			idle.OnFinish += startWalk;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("axe");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 100);
-			idle.Size = 128;
-			idle.RowIndex = 2;
-			idle.FramesCount = 6;
-			idle.Priority = 2;
-			idle.Loop = false;
-			idle.HoldLastFrame = false;
+			strip.OnFinish -= startWalk;
+			strip.OnFinish += startWalk;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("walk");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 150);
+			strip.Size = 128;
+			strip.RowIndex = 1;
+			strip.FramesCount = 8;
+			strip.Priority = 1;
+			strip.Loop = false;
+			strip.Movement = new Vector2 (20,0);
+			strip.OnFinish -= startWalk;
+			strip.OnFinish += startWalk;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("axe");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 100);
+			strip.Size = 128;
+			strip.RowIndex = 2;
+			strip.FramesCount = 6;
+			strip.Priority = 2;
+			strip.Loop = false;
+			strip.HoldLastFrame = false;
 			// The swing deals damage only on frame 3, through a 78 by 23 active rectangle.
-			idle.StartCollisionFrame = 3;
-			idle.EndCollisionFrame = 3;
-			idle.ActiveRect = new Rectangle (0, 0, 78, 23);
-			idle.ActiveOffset = new Vector2 (22, 17);
-			idle.OnFinish -= onAttack;
-			idle.OnFinish += onAttack;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("throw");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 100);
-			idle.Size = 128;
-			idle.RowIndex = 3;
-			idle.FramesCount = 4;
-			idle.Priority = 2;
-			idle.Loop = false;
-			idle.StartCondition = 4;
-			idle.OnStartCondition -= onThrow;
-			idle.OnStartCondition += onThrow;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("recive");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 100);
-			idle.Size = 128;
-			idle.RowIndex = 3;
-			idle.FramesCount = 4;
-			idle.Priority = 2;
-			idle.Loop = false;
-			idle.HoldLastFrame = true;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("catch");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 70);
-			idle.Size = 128;
-			idle.RowIndex = 4;
-			idle.FramesCount = 4;
-			idle.Priority = 4;
-			idle.Loop = false;
-			idle.HoldLastFrame = false;
-			idle.OnPlay -= grab;
-			idle.OnPlay += grab;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("hit");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 100);
-			idle.Size = 128;
-			idle.RowIndex = 5;
-			idle.FramesCount = 3;
-			idle.Priority = 5;
-			idle.Loop = false;
-			idle.HoldLastFrame = false;
-			idle.OnFinish -= activateHit;
-			idle.OnFinish += activateHit;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("backdown");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 120);
-			idle.Size = 128;
-			idle.RowIndex = 6;
-			idle.FramesCount = 8;
-			idle.Priority = 6;
-			idle.Loop = false;
-			idle.HoldLastFrame = false;
-			idle.Movement = new Vector2(-20, -10);
-			idle.StartCondition = 5;
-			idle.OnFinish -= activateHit;
-			idle.OnFinish += activateHit;
-			idle.OnPlay -= backDown;
-			idle.OnPlay += backDown;
-			idle.OnStartCondition -= onBackDownFrame;
-			idle.OnStartCondition += onBackDownFrame;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("death");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 150);
-			idle.Size = 128;
-			idle.RowIndex = 6;
-			idle.FramesCount = 8;
-			idle.Priority = 6;
-			idle.Loop = false;
-			idle.HoldLastFrame = true;
-			idle.Movement = new Vector2(-20,-10);
-			idle.StartCondition = 5;
-			idle.OnPlay -= backDown;
-			idle.OnPlay += backDown;
-			idle.OnStartCondition -= onBackDownFrame;
-			idle.OnStartCondition += onBackDownFrame;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("stand");
-			idle.Duration = new TimeSpan(0, 0, 0, 0, 80);
-			idle.Size = 128;
-			idle.RowIndex = 8;
-			idle.FramesCount = 8;
-			idle.Priority = 5;
-			idle.Loop = false;
-			idle.HoldLastFrame = false;
-			idle.OnFinish -= appear;
-			idle.OnFinish += appear;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("appear");
-			idle.Duration = new TimeSpan(0, 0, 0, 0, 60);
-			idle.Size = 128;
-			idle.RowIndex = 8;
-			idle.FramesCount = 8;
-			idle.Priority = 5;
-			idle.Loop = false;
-			idle.HoldLastFrame = false;
-			idle.OnFinish -= appear;
-			idle.OnFinish += appear;
-			this.AddAnimation (idle.Name, idle);
-			idle = new Ultima.Elements.Strip ("disappear");
-			idle.Duration = new TimeSpan (0, 0, 0, 0, 60);
-			idle.Size = 128;
-			idle.RowIndex = 7;
-			idle.FramesCount = 8;
-			idle.Priority = 5;
-			idle.Loop = false;
-			idle.HoldLastFrame = false;
-			idle.OnFinish -= disappear;
-			idle.OnFinish += disappear;
-			this.AddAnimation (idle.Name, idle);
+			strip.StartCollisionFrame = 3;
+			strip.EndCollisionFrame = 3;
+			strip.ActiveRect = new Rectangle (0, 0, 78, 23);
+			strip.ActiveOffset = new Vector2 (22, 17);
+			strip.OnFinish -= onAttack;
+			strip.OnFinish += onAttack;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("throw");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 100);
+			strip.Size = 128;
+			strip.RowIndex = 3;
+			strip.FramesCount = 4;
+			strip.Priority = 2;
+			strip.Loop = false;
+			strip.StartCondition = 4;
+			strip.OnStartCondition -= onThrow;
+			strip.OnStartCondition += onThrow;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("recive");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 100);
+			strip.Size = 128;
+			strip.RowIndex = 3;
+			strip.FramesCount = 4;
+			strip.Priority = 2;
+			strip.Loop = false;
+			strip.HoldLastFrame = true;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("catch");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 70);
+			strip.Size = 128;
+			strip.RowIndex = 4;
+			strip.FramesCount = 4;
+			strip.Priority = 4;
+			strip.Loop = false;
+			strip.HoldLastFrame = false;
+			strip.OnPlay -= grab;
+			strip.OnPlay += grab;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("hit");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 100);
+			strip.Size = 128;
+			strip.RowIndex = 5;
+			strip.FramesCount = 3;
+			strip.Priority = 5;
+			strip.Loop = false;
+			strip.HoldLastFrame = false;
+			strip.OnFinish -= activateHit;
+			strip.OnFinish += activateHit;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("backdown");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 120);
+			strip.Size = 128;
+			strip.RowIndex = 6;
+			strip.FramesCount = 8;
+			strip.Priority = 6;
+			strip.Loop = false;
+			strip.HoldLastFrame = false;
+			strip.Movement = new Vector2(-20, -10);
+			strip.StartCondition = 5;
+			strip.OnFinish -= activateHit;
+			strip.OnFinish += activateHit;
+			strip.OnPlay -= backDown;
+			strip.OnPlay += backDown;
+			strip.OnStartCondition -= onBackDownFrame;
+			strip.OnStartCondition += onBackDownFrame;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("death");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 150);
+			strip.Size = 128;
+			strip.RowIndex = 6;
+			strip.FramesCount = 8;
+			strip.Priority = 6;
+			strip.Loop = false;
+			strip.HoldLastFrame = true;
+			strip.Movement = new Vector2(-20,-10);
+			strip.StartCondition = 5;
+			strip.OnPlay -= backDown;
+			strip.OnPlay += backDown;
+			strip.OnStartCondition -= onBackDownFrame;
+			strip.OnStartCondition += onBackDownFrame;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("stand");
+			strip.Duration = new TimeSpan(0, 0, 0, 0, 80);
+			strip.Size = 128;
+			strip.RowIndex = 8;
+			strip.FramesCount = 8;
+			strip.Priority = 5;
+			strip.Loop = false;
+			strip.HoldLastFrame = false;
+			strip.OnFinish -= appear;
+			strip.OnFinish += appear;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("appear");
+			strip.Duration = new TimeSpan(0, 0, 0, 0, 60);
+			strip.Size = 128;
+			strip.RowIndex = 8;
+			strip.FramesCount = 8;
+			strip.Priority = 5;
+			strip.Loop = false;
+			strip.HoldLastFrame = false;
+			strip.OnFinish -= appear;
+			strip.OnFinish += appear;
+			this.AddAnimation (strip.Name, strip);
+			strip = new Ultima.Elements.Strip ("disappear");
+			strip.Duration = new TimeSpan (0, 0, 0, 0, 60);
+			strip.Size = 128;
+			strip.RowIndex = 7;
+			strip.FramesCount = 8;
+			strip.Priority = 5;
+			strip.Loop = false;
+			strip.HoldLastFrame = false;
+			strip.OnFinish -= disappear;
+			strip.OnFinish += disappear;
+			this.AddAnimation (strip.Name, strip);
 			this.axe.Initialize ();
 			// HP is set after base.Initialize, so this value of 35 wins over whatever the base
 			// sets.
@@ -285,7 +285,7 @@ namespace NoPainNoBrain.Characters
 		public override void Update()
 		{
 			PlayerChar player = EntityManager.Players [InputManager.ControllingPlayer [0].Value];
-			float actualdir = this.Transformation.Position.X - player.Transformation.Position.X;
+			float distance = this.Transformation.Position.X - player.Transformation.Position.X;
 			if (this.blood.CurrentAnimation == "hit") {
 				this.blood.Update ();
 			}
@@ -299,9 +299,8 @@ namespace NoPainNoBrain.Characters
 				base.Update ();
 				return;
 			}
-				Rectangle axebounds = axe.Transformation.CollisionRect;
 			// axe.Collide is cleared on contact so one throw can hurt the player at most once.
-			if (axebounds.Intersects (player.Transformation.CollisionRect) && axe.Collide) {
+			if (axe.Transformation.CollisionRect.Intersects (player.Transformation.CollisionRect) && axe.Collide) {
 				player.GetHit (this);
 				this.axe.Collide = false;
 			}
@@ -309,7 +308,7 @@ namespace NoPainNoBrain.Characters
 			// marked ReadyToGo, and the boss goes back to Attacking so the throw cycle can
 			// restart.
 			if (axe.Transformation.Position.X <= -(36) || axe.Transformation.Position.X >= (800 - 100)) {
-				axe.Transformation.Position = new Vector2 (0, 0);
+				axe.Transformation.Position = Vector2.Zero;
 				this.Stop ();
 				axe.Status = AxeStatus.ReadyToGo;
 				this.State = State.Attacking;
@@ -360,7 +359,7 @@ namespace NoPainNoBrain.Characters
 				if (this.currentTime >= TimeSpan.FromSeconds (4)) {
 					this.currentTime = TimeSpan.Zero;
 					this.State = State.Attacking;
-					fun = 0;
+					attackCount = 0;
 				}
 				break;
 				
@@ -368,8 +367,8 @@ namespace NoPainNoBrain.Characters
 			// Turns to face the axe while waiting. Overlap with it plays "catch", whose OnPlay
 			// handler re-arms the axe as ReadyToGo.
 			case State.Waiting:
-				{float dir = this.Transformation.Position.X - axe.Transformation.Position.X;
-				if (dir < 0) {
+				{float axeDistance = this.Transformation.Position.X - axe.Transformation.Position.X;
+				if (axeDistance < 0) {
 					this.Transformation.Effects = SpriteEffects.None;
 				} else {
 					this.Transformation.Effects = SpriteEffects.FlipHorizontally;
@@ -382,15 +381,15 @@ namespace NoPainNoBrain.Characters
 				break;
 			}
 			case State.Attacking:
-				if (Math.Abs (actualdir) <= 60) {
-					if (actualdir < 0) {
+				if (Math.Abs (distance) <= 60) {
+					if (distance < 0) {
 						this.Transformation.Effects = SpriteEffects.None;
 					} else {
 						this.Transformation.Effects = SpriteEffects.FlipHorizontally;
 					}
 					if (this.CurrentAnimation != "axe" && this.CurrentAnimation != "throw") {
 						this.Play ("axe");
-						if(fun >=3){
+						if(attackCount >=3){
 							this.State = State.Special;
 						}
 					}		
@@ -400,7 +399,7 @@ namespace NoPainNoBrain.Characters
 				}
 				break;
 			case State.Chasing:
-				if (actualdir < 0) {
+				if (distance < 0) {
 					this.Transformation.Effects = SpriteEffects.None;
 				} else {
 					this.Transformation.Effects = SpriteEffects.FlipHorizontally;
@@ -408,13 +407,13 @@ namespace NoPainNoBrain.Characters
 				// Between 80 and 150 pixels the boss walks toward the player, and at 150 or more
 				// it throws. Attacking keeps swinging within 60 pixels and goes back to chasing
 				// beyond that.
-				if (Math.Abs (actualdir) <= 80) {
+				if (Math.Abs (distance) <= 80) {
 					this.State = State.Attacking;									
 				} 
-				if (Math.Abs (actualdir) > 80) {
-					if (Math.Abs (actualdir) >= 150) {
+				if (Math.Abs (distance) > 80) {
+					if (Math.Abs (distance) >= 150) {
 						base.Play ("throw");
-						if (actualdir < 0) {
+						if (distance < 0) {
 							toReach = (int)player.Transformation.Position.X +80;
 							// Landing point is 80 pixels past the player, clamped to the range 51
 							// to 521. Example: player at X 470 and boss to the left gives 550,
@@ -531,19 +530,19 @@ namespace NoPainNoBrain.Characters
 		void onThrow(object sender, Ultima.EArgs.AnimationArgs e)
 		{
 			axe.Status = AxeStatus.Thrown;
-			Vector2 dir;
+			Vector2 spawnOffset;
 			if (this.Transformation.Effects == SpriteEffects.FlipHorizontally) {
-				dir = new Vector2 (32, -16);
+				spawnOffset = new Vector2 (32, -16);
 			} else {
-				dir = new Vector2 (-32, -16);
+				spawnOffset = new Vector2 (-32, -16);
 			}
-			this.axe.Transformation.Position = this.Transformation.Position - dir;
+			this.axe.Transformation.Position = this.Transformation.Position - spawnOffset;
 			this.axe.Transformation.Effects = this.Transformation.Effects;
 			axe.Collide = true;
 			this.NextAnimation = "disappear";
-			// fun counts attacks and throws. At 3 or more, the next close-range swing switches to
+			// attackCount counts attacks and throws. At 3 or more, the next close-range swing switches to
 			// the Special taunt state, which resets the count after 4 seconds.
-			fun += 1;
+			attackCount += 1;
 		}
 
 		void grab(object sender, Ultima.EArgs.AnimationArgs e)
@@ -602,7 +601,7 @@ namespace NoPainNoBrain.Characters
 		}
 
 		void onAttack (object sender, Ultima.EArgs.AnimationArgs e) {
-			fun += 1;
+			attackCount += 1;
 		}
 	}
 }

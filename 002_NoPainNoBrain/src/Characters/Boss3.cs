@@ -46,9 +46,9 @@ namespace NoPainNoBrain.Characters {
 			fatigue = 0;
 			crate = new Crate();
 
-			var hp = new Sprite("healthBoss3");
-			hp.Transformation.Position = new Vector2(101, 190);
-			GUI.AddGeneric("boss3", hp);
+			var healthBar = new Sprite("healthBoss3");
+			healthBar.Transformation.Position = new Vector2(101, 190);
+			GUI.AddGeneric("boss3", healthBar);
 
 			blood = new AnimSprite("blood");
 			Strip hitBlood = new Strip("hit");
@@ -241,12 +241,10 @@ namespace NoPainNoBrain.Characters {
 			crate.Update();
 			if (!player.IsAlive || !player.IsActive) { base.Update(); return; }
 
-			Random rnd, rand;
 			// A crate sent back at the boss that reaches him counts as a hit from the player. Its
 			// status changes on contact, so it scores only once.
 			if (crate.Status == CrateStatus.BackToHim) {
-				Rectangle rect = crate.Transformation.CollisionRect;
-				if (rect.Intersects(Transformation.CollisionRect)) {
+				if (crate.Transformation.CollisionRect.Intersects(Transformation.CollisionRect)) {
 					crate.Status = CrateStatus.Particle;
 					GetHit(player);
 				}
@@ -334,17 +332,15 @@ namespace NoPainNoBrain.Characters {
 						// A dash fires only when the player is within 110 px on the side the boss
 						// is facing.
 						if (distance <= 110 && distance > 0 && Transformation.Effects == SpriteEffects.FlipHorizontally) {
-							rnd = new Random();
 							// Next(9) returns 0 to 8, so jump_kick has a 4 in 9 chance and slide 5
 							// in 9.
-							if (rnd.Next(9) >= 5) { Play("jump_kick"); }
+							if (new Random().Next(9) >= 5) { Play("jump_kick"); }
 							else { Play("slide"); }
 							fatigue++;
 							jump = true;
 						}
 						if (distance >= -110 && distance < 0 && Transformation.Effects == SpriteEffects.None) {
-							rand = new Random();
-							if (rand.Next(9) >= 5) { Play("jump_kick"); }
+							if (new Random().Next(9) >= 5) { Play("jump_kick"); }
 							else { Play("slide"); }
 							fatigue++;
 							jump = true;

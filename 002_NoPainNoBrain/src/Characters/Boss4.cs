@@ -316,10 +316,10 @@ namespace NoPainNoBrain.Characters
         public override void Update()
         {
             // Only the first controlling player is tracked.
-            PlayerChar p = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
+            PlayerChar player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
             // A negative value means the player is to the right of the boss, and the boss then
             // faces right (SpriteEffects.None).
-            float directionX = Transformation.Position.X - p.Transformation.Position.X;
+            float directionX = Transformation.Position.X - player.Transformation.Position.X;
             if (blood.CurrentAnimation == "hit")
             {
                 blood.Update();
@@ -328,21 +328,21 @@ namespace NoPainNoBrain.Characters
             knife2.Update();
             // While the player is dead or inactive, only animation advances; no AI or knife damage
             // runs.
-            if (!p.IsAlive || !p.IsActive)
+            if (!player.IsAlive || !player.IsActive)
             {
                 base.Update();
                 return;
             }
             // A roll dodges the knife. Clearing Collide makes one throw hit at most once.
-            if(knife1.Transformation.CollisionRect.Intersects(p.Transformation.CollisionRect) && knife1.Collide && knife1.Status==KnifeStatus.Thrown && p.CurrentAnimation != "roll")
+            if(knife1.Transformation.CollisionRect.Intersects(player.Transformation.CollisionRect) && knife1.Collide && knife1.Status==KnifeStatus.Thrown && player.CurrentAnimation != "roll")
             {
-                p.GetHit(this);
+                player.GetHit(this);
                 knife1.Collide = false;
                 knife1.Status = KnifeStatus.ReadyToGo;
             }
-            if (knife2.Transformation.CollisionRect.Intersects(p.Transformation.CollisionRect) && knife2.Collide && knife2.Status == KnifeStatus.Thrown && p.CurrentAnimation != "roll")
+            if (knife2.Transformation.CollisionRect.Intersects(player.Transformation.CollisionRect) && knife2.Collide && knife2.Status == KnifeStatus.Thrown && player.CurrentAnimation != "roll")
             {
-                p.GetHit(this);
+                player.GetHit(this);
                 knife2.Collide = false;
                 knife2.Status = KnifeStatus.ReadyToGo;
             }
@@ -388,7 +388,7 @@ namespace NoPainNoBrain.Characters
                 base.Update();
                 return;
             }
-            if (!p.IsAlive)
+            if (!player.IsAlive)
             {
                 State = State.Waiting;
             }
@@ -544,7 +544,7 @@ namespace NoPainNoBrain.Characters
         #endregion
 
         #region Get Hit
-        public override void GetHit(PlayerChar p)
+        public override void GetHit(PlayerChar player)
         {
             // While a hit reaction is running, further hits are ignored until activateHit or
             // Update clears InCollision.
@@ -568,18 +568,18 @@ namespace NoPainNoBrain.Characters
             if (HP > 0)
             {
                 // Blood appears at the centre of the player's active attack rectangle.
-                blood.Transformation.Position = new Vector2(p.ActiveRect.X + p.ActiveRect.Width / 2, p.ActiveRect.Y + p.ActiveRect.Height / 2);
+                blood.Transformation.Position = new Vector2(player.ActiveRect.X + player.ActiveRect.Width / 2, player.ActiveRect.Y + player.ActiveRect.Height / 2);
                 blood.Play("hit");
                 HP -= 1;
             }
-            AudioManager.Play("heavy_hit", p.A_Listener, p.A_Emitter);
+            AudioManager.Play("heavy_hit", player.A_Listener, player.A_Emitter);
             // During the wall walk and the grounded pause the boss keeps its facing. Otherwise it
             // turns toward the attacker.
             if (exStatus != ExStatus.KnifeOnGround &&
                 exStatus != ExStatus.ReachingLeft &&
                 exStatus != ExStatus.ReachingRight)
             {
-                if (Transformation.Position.X < p.Transformation.Position.X)
+                if (Transformation.Position.X < player.Transformation.Position.X)
                 {
                     Transformation.Effects = SpriteEffects.None;
                 }
@@ -590,23 +590,23 @@ namespace NoPainNoBrain.Characters
             }
             // A crouch punch only staggers the boss. It never knocks it back, even during the
             // pause.
-            if (p.CurrentAnimation == "crouch_punch")
+            if (player.CurrentAnimation == "crouch_punch")
             {
                 Play("hit");
             }
-            else if (p.CurrentAnimation == "kick" ||
-                p.CurrentAnimation == "melee" ||
-                p.CurrentAnimation == "heavy")
+            else if (player.CurrentAnimation == "kick" ||
+                player.CurrentAnimation == "melee" ||
+                player.CurrentAnimation == "heavy")
             {
                 // A melee hit costs the player one ammo and deals one extra damage, for 2 in
                 // total.
-                if (p.CurrentAnimation == "melee")
+                if (player.CurrentAnimation == "melee")
                 {
                     if (HP > 0)
                     {
                         HP -= 1;
                     }
-                    p.Ammo--;
+                    player.Ammo--;
                 }
                 Play("backdown");
                 // Knockback cancels whatever the boss was doing and restarts from Waiting, which

@@ -130,7 +130,7 @@ namespace NoPainNoBrain.Characters
 
         public override void Update()
         {
-            PlayerChar Player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
+            PlayerChar player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
             // Every frame speed is reset from Force, so the speed decay below only counts within a
             // single frame.
             speed = 0.25f * Force;
@@ -157,7 +157,6 @@ namespace NoPainNoBrain.Characters
                         if (this.Transformation.Effects != SpriteEffects.None)
                         {
                             v *= new Vector2(-1.0f, 1.0f);
-                            r *= 1.0f;
                         }
 
                         this.Transformation.Position += v * GTime.ElapsedGameTime.Milliseconds;
@@ -172,7 +171,7 @@ namespace NoPainNoBrain.Characters
                             this.Status = CrateStatus.Particle;
                         }
 
-                        if (this.Transformation.CollisionRect.Intersects(Player.ActiveRect))
+                        if (this.Transformation.CollisionRect.Intersects(player.ActiveRect))
                         {
                             this.Transformation.Rotation = 0.0f;
                             this.Status = CrateStatus.BackToHim;
@@ -193,11 +192,10 @@ namespace NoPainNoBrain.Characters
                         if (this.Transformation.Effects != SpriteEffects.None)
                         {
                             v *= new Vector2(-1.0f, 1.0f);
-                            r *= 1.0f;
                         }
 
                         leftPart.Transformation.Position += v * new Vector2(-1.0f, 1.0f) * GTime.ElapsedGameTime.Milliseconds;
-                        rightPart.Transformation.Position += v * new Vector2(1.0f, 1.0f) * GTime.ElapsedGameTime.Milliseconds;
+                        rightPart.Transformation.Position += v * GTime.ElapsedGameTime.Milliseconds;
 
                         currentTime += GTime.ElapsedGameTime;
 
@@ -263,10 +261,10 @@ namespace NoPainNoBrain.Characters
                         // together. Next(5,10) returns 5 to 9, so the upward speed is 0.075 to
                         // 0.135 and the outward speed is the same range.
                         Random rand = new Random();
-                        this.gravity = ((Convert.ToSingle(rand.Next(5, 10))) * -0.015f);
-                        this.speed = (Convert.ToSingle(rand.Next(5, 10))) * 0.015f;
-                        leftPart.Transformation.Position = new Vector2(this.Transformation.Position.X, this.Transformation.Position.Y);
-                        rightPart.Transformation.Position = new Vector2(this.Transformation.Position.X, this.Transformation.Position.Y);
+                        this.gravity = rand.Next(5, 10) * -0.015f;
+                        this.speed = rand.Next(5, 10) * 0.015f;
+                        leftPart.Transformation.Position = this.Transformation.Position;
+                        rightPart.Transformation.Position = this.Transformation.Position;
 
                         this.Transformation.Rotation = 0.0f;
                         this.Status = CrateStatus.Broken;

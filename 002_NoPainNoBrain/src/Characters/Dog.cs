@@ -299,7 +299,7 @@ namespace NoPainNoBrain.Characters
 
             // Melee hits on the dog use up one of the player's ammo, just as they do on the heavy
             // fighter.
-            if (((AnimSprite)player).CurrentAnimation == "melee")
+            if (player.CurrentAnimation == "melee")
             {
                 player.Ammo--; 
             }

@@ -140,7 +140,7 @@ namespace NoPainNoBrain.Characters
             strip.EndCondition = 8;
             strip.StartCollisionFrame = 4;
             strip.EndCollisionFrame = 8;
-            strip.Movement = new Vector2(0, 0);
+            strip.Movement = Vector2.Zero;
             // Each handler is removed before it is added, so calling Initialize again never
             // attaches it twice.
             strip.OnStartCondition -= jumpStart;
@@ -165,7 +165,7 @@ namespace NoPainNoBrain.Characters
             // At 30 units per frame the roll moves twice as fast as walking does.
             strip.Movement = new Vector2(30, 0);
             strip.ActiveRect = new Rectangle(0, 0, 36, 36);
-            strip.ActiveOffset = new Vector2(0, 0);
+            strip.ActiveOffset = Vector2.Zero;
             // When the roll finishes, onRollEnd queues it again from frame 4. The roll therefore
             // keeps going until Chasing stops it by distance.
             strip.OnFinish -= onRollEnd;
@@ -311,7 +311,7 @@ namespace NoPainNoBrain.Characters
                             jump = false;
                             break;
                         }
-                        bool flag = false;                        
+                        bool blocked = false;                        
                         // Facing is not changed during a jump, so the fighter cannot turn in
                         // mid-air.
                         if (distance <= 0 && CurrentAnimation != "jump")//align left
@@ -320,16 +320,16 @@ namespace NoPainNoBrain.Characters
                             // If the player is already blocked on the side facing this fighter,
                             // the fighter stops and does not walk into the player.
                             if (player.LCollision.Count != 0)
-                                flag = true;
+                                blocked = true;
 
                         }
                         if (distance > 0 && CurrentAnimation != "jump") //align right
                         {
                             this.Transformation.Effects = SpriteEffects.FlipHorizontally;
                             if (player.RCollision.Count != 0)
-                                flag = true;
+                                blocked = true;
                         }
-                        if (!flag)
+                        if (!blocked)
                         {
                             this.Play("walk");
                         }
@@ -357,8 +357,7 @@ namespace NoPainNoBrain.Characters
                     // from flickering between the two states at the boundary.
                     if (Math.Abs(distance) > 40)
                     {
-                        Random rnd = new Random();
-                        if (rnd.Next(0, 5) >= 3)
+                        if (new Random().Next(0, 5) >= 3)
                         {
                             jump = true;
                         }
@@ -424,12 +423,12 @@ namespace NoPainNoBrain.Characters
                     if (this.Transformation.Effects == SpriteEffects.None && (int)this.Transformation.Position.X >= startPos + 600)
                     {
                         this.Stop();
-                        this.State = global::NoPainNoBrain.Characters.State.Waiting;
+                        this.State = State.Waiting;
                     }
                     if (this.Transformation.Effects == SpriteEffects.FlipHorizontally && (int)this.Transformation.Position.X <= startPos - 600)
                     {
                         this.Stop();
-                        this.State = global::NoPainNoBrain.Characters.State.Waiting;
+                        this.State = State.Waiting;
                     }
                     break;
                 case State.Jumping:
@@ -462,7 +461,7 @@ namespace NoPainNoBrain.Characters
             // then goes on to deal damage.
             if (this.State == State.Chasing)
             {
-                if (((AnimSprite)player).CurrentAnimation != "fire")
+                if (player.CurrentAnimation != "fire")
                 {
                     return;
                 }
@@ -474,10 +473,10 @@ namespace NoPainNoBrain.Characters
 
             if (this.HP > 0)
             {
-                if (((AnimSprite)player).CurrentAnimation == "kick" || ((AnimSprite)player).CurrentAnimation == "melee" || ((AnimSprite)player).CurrentAnimation == "heavy")
+                if (player.CurrentAnimation == "kick" || player.CurrentAnimation == "melee" || player.CurrentAnimation == "heavy")
                 {
                     // A melee hit deals double damage and uses up one of the player's ammo.
-                    if (((AnimSprite)player).CurrentAnimation == "melee")
+                    if (player.CurrentAnimation == "melee")
                     {
                         this.HP -= 2;
                         player.Ammo--;
@@ -499,7 +498,7 @@ namespace NoPainNoBrain.Characters
                 {
                     // The blood splash is placed at the centre of the player's active attack
                     // rectangle.
-                    this.blood.Transformation.Position = new Vector2(((AnimSprite)player).ActiveRect.X + ((AnimSprite)player).ActiveRect.Width / 2, ((AnimSprite)player).ActiveRect.Y + ((AnimSprite)player).ActiveRect.Height / 2);
+                    this.blood.Transformation.Position = new Vector2(player.ActiveRect.X + player.ActiveRect.Width / 2, player.ActiveRect.Y + player.ActiveRect.Height / 2);
                     this.blood.Play("hit");
 
                     Play("death");
@@ -510,7 +509,7 @@ namespace NoPainNoBrain.Characters
                 }
                 else
                 {
-                    this.blood.Transformation.Position = new Vector2(((AnimSprite)player).ActiveRect.X+((AnimSprite)player).ActiveRect.Width/2 , ((AnimSprite)player).ActiveRect.Y+((AnimSprite)player).ActiveRect.Height/2);
+                    this.blood.Transformation.Position = new Vector2(player.ActiveRect.X+player.ActiveRect.Width/2 , player.ActiveRect.Y+player.ActiveRect.Height/2);
                     this.blood.Play("hit");
                 }
                

@@ -18,7 +18,7 @@ namespace NoPainNoBrain.Characters
         #endregion
         #region [ Constructors ]
 
-        public Item(string type) : base(type)
+        public Item(string fileName) : base(fileName)
         {
             Transformation.LayerDpth = 3;
         }

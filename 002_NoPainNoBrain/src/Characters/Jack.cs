@@ -16,7 +16,7 @@ namespace NoPainNoBrain.Characters
     {
         #region -------------------Campos-------------------------------
 
-        private WeaponType weap;                    // El arma actual de Jack
+        private WeaponType weaponType;              // El arma actual de Jack
         private bool combo;                         // Para armar el combo de golpes
         private bool nextAttack;                    // Para checar si viene otro golpe, o que se termine la animación de golpe
         private bool canMove;
@@ -33,7 +33,7 @@ namespace NoPainNoBrain.Characters
         /// <summary>
         /// Propiedad para el tipo de arma que esta esgrimiendo jack
         /// </summary>
-        public WeaponType Weapon { get { return weap; } set { weap = value; } }
+        public WeaponType Weapon { get { return weaponType; } set { weaponType = value; } }
 
         #endregion
         
@@ -298,7 +298,7 @@ namespace NoPainNoBrain.Characters
 
             strip.ActiveRect = new Rectangle(0, 0, 15, 15);
             strip.ActiveOffset = new Vector2(26, -7);
-            strip.Movement = new Vector2(0, 0);
+            strip.Movement = Vector2.Zero;
             strip.StartCondition = 2;
             strip.EndCondition = 6;
             strip.OnStartCondition -= heavyAttackStart;
@@ -683,7 +683,7 @@ namespace NoPainNoBrain.Characters
             // by jump. Screen Y grows downward, so passing below 125 means the fighter has landed.
             if (CurrentAnimation == "jump" || CurrentAnimation == "kick" || CurrentAnimation == "backdown")
             {
-                if ((Transformation.Position.Y > 125))
+                if (Transformation.Position.Y > 125)
                 {
 
                     // On landing, jump and kick are stopped, their movement is zeroed and the jump
@@ -891,14 +891,14 @@ namespace NoPainNoBrain.Characters
                 {
                     // Places the weapon sprite 32 px to the side the fighter faces and 32 px up.
                     // When not flipped the offset is negated, so the sprite lands to the right.
-                    int widht = 32;
+                    int offsetX = 32;
 
                     if (Transformation.Effects == SpriteEffects.None)
                     {
-                        widht *= -1;
+                        offsetX *= -1;
                     }
 
-                    batSprite.Transformation.Position = Transformation.Position - new Vector2(widht, 32);
+                    batSprite.Transformation.Position = Transformation.Position - new Vector2(offsetX, 32);
                     batSprite.Transformation.Effects = Transformation.Effects;
 
                     Play("melee");
@@ -907,14 +907,14 @@ namespace NoPainNoBrain.Characters
 
                 if (Weapon == WeaponType.Pipe && checkAnimation())
                 {
-                    int widht = 32;
+                    int offsetX = 32;
 
                     if (Transformation.Effects == SpriteEffects.None)
                     {
-                        widht *= -1;
+                        offsetX *= -1;
                     }
 
-                    pipeSprite.Transformation.Position = Transformation.Position - new Vector2(widht, 32);
+                    pipeSprite.Transformation.Position = Transformation.Position - new Vector2(offsetX, 32);
                     pipeSprite.Transformation.Effects = Transformation.Effects;
 
                     Play("melee");
@@ -1273,7 +1273,7 @@ namespace NoPainNoBrain.Characters
         /// <summary>
         /// Golpear a Jack
         /// </summary>
-        override public void GetHit(EnemyChar e)
+        override public void GetHit(EnemyChar enemy)
         {
             // Rolling makes the fighter immune; the hit is ignored entirely.
             if (CurrentAnimation == "roll") { return; }
@@ -1283,7 +1283,7 @@ namespace NoPainNoBrain.Characters
             {
                 // The blood effect is centred on the enemy's active hit box. HP goes down by one
                 // per hit and never below zero.
-                blood.Transformation.Position = new Vector2(e.ActiveRect.X + e.ActiveRect.Width / 2, e.ActiveRect.Y + e.ActiveRect.Height / 2);
+                blood.Transformation.Position = new Vector2(enemy.ActiveRect.X + enemy.ActiveRect.Width / 2, enemy.ActiveRect.Y + enemy.ActiveRect.Height / 2);
                 blood.Play("hit");
                 HP--;
             }
@@ -1313,34 +1313,34 @@ namespace NoPainNoBrain.Characters
             // The order of the branches matters. Enemy moves that knock the fighter down are
             // checked first, then a crouch hit, then the fighter's own airborne state, the boss or
             // zero HP. An ordinary flinch is the fallback.
-            if (e.CurrentAnimation == "slam")
+            if (enemy.CurrentAnimation == "slam")
             {
-                e.NextAnimation = "expose";
+                enemy.NextAnimation = "expose";
                 Play("backdown");
             }
-            else if (e.CurrentAnimation == "roll" || e.CurrentAnimation == "jump" || e.CurrentAnimation == "jump_kick" || e.CurrentAnimation == "slide" || e.CurrentAnimation == "axe")
+            else if (enemy.CurrentAnimation == "roll" || enemy.CurrentAnimation == "jump" || enemy.CurrentAnimation == "jump_kick" || enemy.CurrentAnimation == "slide" || enemy.CurrentAnimation == "axe")
             {
-                if (e.CurrentAnimation == "roll" || e.CurrentAnimation == "jump")
+                if (enemy.CurrentAnimation == "roll" || enemy.CurrentAnimation == "jump")
                 {
                     // Only Fatty uses roll or jump here. The cast assumes that, and it stops a
                     // rolling Fatty and damps a jumping one's horizontal speed after contact.
-                    Fatty converter = e as Fatty;
+                    Fatty fatty = enemy as Fatty;
 
-                    if (e.CurrentAnimation == "roll")
+                    if (enemy.CurrentAnimation == "roll")
                     {
-                        converter.Stop();
-                        converter.State = global::NoPainNoBrain.Characters.State.Waiting;
+                        fatty.Stop();
+                        fatty.State = global::NoPainNoBrain.Characters.State.Waiting;
                     }
 
-                    if (e.CurrentAnimation == "jump")
+                    if (enemy.CurrentAnimation == "jump")
                     {
-                        e.Animation.Movement *= Vector2.UnitX * -0.2f;
+                        enemy.Animation.Movement *= Vector2.UnitX * -0.2f;
                     }
                 }
 
-                if (e.CurrentAnimation == "axe")
+                if (enemy.CurrentAnimation == "axe")
                 {
-                    e.NextAnimation = "lol";
+                    enemy.NextAnimation = "lol";
                 }
 
                 Play("backdown");
@@ -1351,7 +1351,7 @@ namespace NoPainNoBrain.Characters
                 NextAnimation = "crouch";
                 NextFrame = 1;
             }
-            else if (CurrentAnimation == "jump" || CurrentAnimation == "kick" || e.Name == "boss1" || HP == 0)
+            else if (CurrentAnimation == "jump" || CurrentAnimation == "kick" || enemy.Name == "boss1" || HP == 0)
             {
                 // At zero HP, the current strip is stopped so backdown is guaranteed to play,
                 // whatever its priority.

@@ -52,7 +52,7 @@ namespace NoPainNoBrain.Characters
             wallKnife = new Sprite("wallKnife");
             Transformation.Origin = new Vector2(11f, 11f);
             Transformation.BoundSize = new Vector2(22, 22);
-            Transformation.BoundOffset = new Vector2(0, 0);
+            Transformation.BoundOffset = Vector2.Zero;
             rotationTime = TimeSpan.Zero;
             currentTime = TimeSpan.Zero;
             Collide = false;
@@ -87,8 +87,6 @@ namespace NoPainNoBrain.Characters
             {
                 return;
             }
-
-            var player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
 
             float rotationSpeed = 45;
             // 0.15 units per ms, e.g. 2.4 units in a 16 ms frame.

@@ -183,7 +183,7 @@ namespace NoPainNoBrain.Characters
             expose.Priority = 4;
             expose.Loop = false;
             expose.HoldLastFrame = false;
-            expose.Movement = new Vector2(0, 0);
+            expose.Movement = Vector2.Zero;
             AddAnimation(expose.Name, expose);
 
             Strip hit = new Strip("hit");
@@ -264,19 +264,19 @@ namespace NoPainNoBrain.Characters
         public override void Update()
         {
             // Always targets whoever holds the first controller slot.
-            PlayerChar P = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
+            PlayerChar player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
 
             // A positive dx means the enemy is to the right of the player.
-            float dx = Transformation.Position.X - P.Transformation.Position.X;
+            float dx = Transformation.Position.X - player.Transformation.Position.X;
 
             if (blood.CurrentAnimation == "hit")
             {
                 blood.Update();
             }
 
-            // Once the player is dead the AI is skipped, so the later !P.IsAlive check never sets
+            // Once the player is dead the AI is skipped, so the later !player.IsAlive check never sets
             // Waiting.
-            if (!P.IsAlive)
+            if (!player.IsAlive)
             {
                 base.Update();
                 return;
@@ -314,7 +314,7 @@ namespace NoPainNoBrain.Characters
             if (CurrentAnimation != "hit" && CurrentAnimation != "crouch_hit" && CurrentAnimation != "backdown")
                 InCollision = false;
 
-            if (!P.IsAlive)
+            if (!player.IsAlive)
                 State = State.Waiting;
 
             switch (State)
@@ -423,7 +423,7 @@ namespace NoPainNoBrain.Characters
             base.Update();
         }
 
-        public override void GetHit(PlayerChar P)
+        public override void GetHit(PlayerChar player)
         {
             // Hits are ignored during the slam.
             if (State == State.Special)
@@ -450,12 +450,12 @@ namespace NoPainNoBrain.Characters
 
             // Kick, melee and heavy knock the enemy down. Melee deals 2 damage and uses one of the
             // player's ammo.
-            if (P.CurrentAnimation == "kick" || P.CurrentAnimation == "melee" || P.CurrentAnimation == "heavy")
+            if (player.CurrentAnimation == "kick" || player.CurrentAnimation == "melee" || player.CurrentAnimation == "heavy")
             {
-                if (P.CurrentAnimation == "melee")
+                if (player.CurrentAnimation == "melee")
                 {
                     HP -= 2;
-                    P.Ammo--;
+                    player.Ammo--;
                 }
                 else
                 {
@@ -470,12 +470,12 @@ namespace NoPainNoBrain.Characters
                 Play("hit");
             }
 
-            AudioManager.Play("heavy_hit", P.A_Listener, P.A_Emitter);
+            AudioManager.Play("heavy_hit", player.A_Listener, player.A_Emitter);
 
             if (HP <= 0)
             {
                 // Blood is placed at the centre of the player's active hit rectangle.
-                blood.Transformation.Position = new Vector2(P.ActiveRect.X + P.ActiveRect.Width / 2, P.ActiveRect.Y + P.ActiveRect.Height / 2);
+                blood.Transformation.Position = new Vector2(player.ActiveRect.X + player.ActiveRect.Width / 2, player.ActiveRect.Y + player.ActiveRect.Height / 2);
                 blood.Play("hit");
                 Play("death");
                 // Raising the layer depth by 3 moves the corpse to a different drawing layer.
@@ -485,7 +485,7 @@ namespace NoPainNoBrain.Characters
             }
             else
             {
-                blood.Transformation.Position = new Vector2(P.ActiveRect.X + P.ActiveRect.Width / 2, P.ActiveRect.Y + P.ActiveRect.Height / 2);
+                blood.Transformation.Position = new Vector2(player.ActiveRect.X + player.ActiveRect.Width / 2, player.ActiveRect.Y + player.ActiveRect.Height / 2);
                 blood.Play("hit");
             }
         }

@@ -71,7 +71,7 @@ namespace NoPainNoBrain.Characters
 			
 			blood.Initialize();			
 
-			Strip r = new Strip("entry") {
+			Strip ropeStrip = new Strip("entry") {
 				Duration = TimeSpan.FromMilliseconds(120),
 				Size = 160,
 				RowIndex = 0,
@@ -83,9 +83,9 @@ namespace NoPainNoBrain.Characters
 			};
 			
 			rope = new AnimSprite("rope");
-			rope.AddAnimation(r.Name, r);
+			rope.AddAnimation(ropeStrip.Name, ropeStrip);
 			
-			r = new Strip("fall") {
+			ropeStrip = new Strip("fall") {
 				Duration = TimeSpan.FromMilliseconds(120),
 				Size = 160,
 				RowIndex = 1,
@@ -96,7 +96,7 @@ namespace NoPainNoBrain.Characters
 				OverwriteSameAnim = false
 			};
 						
-			rope.AddAnimation(r.Name, r);
+			rope.AddAnimation(ropeStrip.Name, ropeStrip);
 			
 			rope.SetIdle(string.Empty);
 				
@@ -369,7 +369,7 @@ namespace NoPainNoBrain.Characters
 								
 								// Random.Next's upper bound is exclusive, so the delay is 1200 to
 								// 1899 ms. For example, Next returning 700 gives 1200 ms.
-								attackTime = TimeSpan.FromMilliseconds((double)(500 + new Random().Next(700, 1400)));
+								attackTime = TimeSpan.FromMilliseconds(500 + new Random().Next(700, 1400));
 							}
 							
 						break;

@@ -62,19 +62,19 @@ namespace NoPainNoBrain.Characters
             // Separate blood sprite, drawn and updated only while its "hit" animation is current.
             blood = new AnimSprite("blood");
 
-            var bldHit = new Strip("hit");
-            bldHit.Duration = new TimeSpan(0, 0, 0, 0, 35);
-            bldHit.Size = 32;
-            bldHit.RowIndex = 0;
-            bldHit.FramesCount = 7;
-            bldHit.LayerDepht = 4f;
-            bldHit.OverwriteSameAnim = true;
-            bldHit.Loop = false;
+            var bloodHit = new Strip("hit");
+            bloodHit.Duration = new TimeSpan(0, 0, 0, 0, 35);
+            bloodHit.Size = 32;
+            bloodHit.RowIndex = 0;
+            bloodHit.FramesCount = 7;
+            bloodHit.LayerDepht = 4f;
+            bloodHit.OverwriteSameAnim = true;
+            bloodHit.Loop = false;
             blood.Ground = 160;
             // An empty idle name, so once "hit" finishes CurrentAnimation no longer equals "hit"
             // and the blood stops being drawn.
             blood.SetIdle(string.Empty);
-            blood.AddAnimation(bldHit.Name, bldHit);
+            blood.AddAnimation(bloodHit.Name, bloodHit);
             blood.Transformation.Origin = new Vector2(16, 16);
             blood.Transformation.Size = 32;
             blood.Transformation.LayerDpth = 4f;
