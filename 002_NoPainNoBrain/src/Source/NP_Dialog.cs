@@ -293,7 +293,6 @@ namespace NoPainNoBrain.Source
             currentIndex = 0;
             toWait = TimeSpan.FromMilliseconds(1500);
             time = TimeSpan.Zero;
-            showDialog |= showDialog;
 
             // Only bubbles 0, 1 and 2 exist; after the third the cutscene ends.
             if (currentDialog < 2)

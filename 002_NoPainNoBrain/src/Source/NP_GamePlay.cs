@@ -574,25 +574,24 @@ namespace NoPainNoBrain.Source
             PlayerHealth.Transformation.Position = new Vector2(40, 30);
             Sprite weaponEquip = new Sprite("weaponEquip");
             weaponEquip.Transformation.Position = new Vector2(40, 56);
-            Sprite p = new Sprite("hp");
-            Sprite s;
-            s = new Sprite("batIcon");
-            s.Transformation.Position = new Vector2(85, 59);
-            Core.GUI.AddGeneric("batIcon", s);
-            s = new Sprite("gunIcon");
-            s.Transformation.Position = new Vector2(85, 59);
-            Core.GUI.AddGeneric("gunIcon", s);
-            s = new Sprite("pipeIcon");
-            s.Transformation.Position = new Vector2(85, 59);
-            Core.GUI.AddGeneric("pipeIcon", s);
+            Sprite hp = new Sprite("hp");
+            Sprite icon = new Sprite("batIcon");
+            icon.Transformation.Position = new Vector2(85, 59);
+            Core.GUI.AddGeneric("batIcon", icon);
+            icon = new Sprite("gunIcon");
+            icon.Transformation.Position = new Vector2(85, 59);
+            Core.GUI.AddGeneric("gunIcon", icon);
+            icon = new Sprite("pipeIcon");
+            icon.Transformation.Position = new Vector2(85, 59);
+            Core.GUI.AddGeneric("pipeIcon", icon);
 
             Core.GUI.AddGame("player", PlayerHealth);
             Core.GUI.AddGame("weaponEquip", weaponEquip);
-            Core.GUI.AddGeneric("hp", p);
+            Core.GUI.AddGeneric("hp", hp);
 
-            PlayerHealth = new Sprite("GO");
-            PlayerHealth.Transformation.Position = new Vector2(300, 70);
-            Core.GUI.AddGeneric("GO", PlayerHealth);
+            Sprite goPrompt = new Sprite("GO");
+            goPrompt.Transformation.Position = new Vector2(300, 70);
+            Core.GUI.AddGeneric("GO", goPrompt);
 
             // Sfx to load
             Core.AudioManager.LoadSfx("attack");
@@ -725,8 +724,7 @@ namespace NoPainNoBrain.Source
                         {
                             Jack.IsDrawable = true;
                         }
-                        Random random = new Random();
-                        dialogIdx = random.Next(0, 7);
+                        dialogIdx = new Random().Next(0, 7);
                         dialogCurrent = 0;
                         break;
                     case SubState.StartDialog:
@@ -803,12 +801,9 @@ namespace NoPainNoBrain.Source
                             // next point the player must reach. Every stage lists its points left
                             // to right and ends with an EnemyCount 0 point that acts as the exit.
                             Vector2 limit = Level.Enemy.Keys.ToArray()[0];
-                            Vector2 player = Jack.Transformation.Position;
-
-                            if (player.X >= limit.X)
+                            if (Jack.Transformation.Position.X >= limit.X)
                             {
-                                Random r = new Random();
-                                dialogIdx = r.Next(0, 7);
+                                dialogIdx = new Random().Next(0, 7);
                                 dialogCurrent = 0;
                                 generalTimer = TimeSpan.Zero;
                                 BlockCamera = true;
@@ -880,24 +875,24 @@ namespace NoPainNoBrain.Source
                         Vector2 key = Level.Enemy.Keys.ToArray()[0];
                         SpawnPoint spawn = Level.Enemy[key];
                         int marginLeft = -220, marginRight = 220;
-                        float layerCount = 0.05f;
-                        foreach (EnemyChar ec in spawn.LeftSpawn)
+                        float depthOffset = 0.05f;
+                        foreach (EnemyChar enemy in spawn.LeftSpawn)
                         {
 
-                            ec.Transformation.Position = new Vector2(Camera.position.X + marginLeft, 125f);
-                            ec.Transformation.LayerDpth -= layerCount;
-                            EntityManager.Enemy.Add(ec);
-                            layerCount += 0.05f;
+                            enemy.Transformation.Position = new Vector2(Camera.position.X + marginLeft, 125f);
+                            enemy.Transformation.LayerDpth -= depthOffset;
+                            EntityManager.Enemy.Add(enemy);
+                            depthOffset += 0.05f;
                             marginLeft -= 40;
                         }
 
-                        foreach (EnemyChar ec in spawn.RightSpawn)
+                        foreach (EnemyChar enemy in spawn.RightSpawn)
                         {
 
-                            ec.Transformation.Position = new Vector2(Camera.position.X + marginRight, 125f);
-                            ec.Transformation.LayerDpth -= layerCount;
-                            EntityManager.Enemy.Add(ec);
-                            layerCount += 0.05f;
+                            enemy.Transformation.Position = new Vector2(Camera.position.X + marginRight, 125f);
+                            enemy.Transformation.LayerDpth -= depthOffset;
+                            EntityManager.Enemy.Add(enemy);
+                            depthOffset += 0.05f;
                             marginRight += 40;
                         }
 
@@ -910,8 +905,7 @@ namespace NoPainNoBrain.Source
                             BlockCamera = false;
                             enemyToKill = 0;
                             EntityManager.Killed = 0;
-                            Random r = new Random();
-                            dialogIdx = r.Next(0, 7);
+                            dialogIdx = new Random().Next(0, 7);
                             dialogCurrent = 0;
                             generalTimer = TimeSpan.Zero;
 
@@ -958,8 +952,7 @@ namespace NoPainNoBrain.Source
                             {
                                 SubState = SubState.HordeEnd;
                                 EntityManager.Rallenty = false;
-                                Random r = new Random();
-                                dialogIdx = r.Next(0, 7);
+                                dialogIdx = new Random().Next(0, 7);
                                 dialogCurrent = 0;
                                 generalTimer = TimeSpan.Zero;
                             }
@@ -992,8 +985,7 @@ namespace NoPainNoBrain.Source
                                 // The first key is always the current trigger point. It is removed
                                 // only after the end dialog, so the next NormalGame update
                                 // measures against the following point.
-                                Vector2 k = Level.Enemy.Keys.ToArray()[0];
-                                Level.Enemy.Remove(k);
+                                Level.Enemy.Remove(Level.Enemy.Keys.ToArray()[0]);
                             }
                         }
                         break;
@@ -1129,13 +1121,13 @@ namespace NoPainNoBrain.Source
                 PlayerChar Jack = Core.EntityManager.Players[Core.InputManager.ControllingPlayer[0].Value];
                 if (SubState == SubState.StartDialog)
                 {
-                    Texture2D t = dialogs;
+                    Texture2D balloons = dialogs;
                     if (LevelIndex == 2 || LevelIndex == 5 || LevelIndex == 8 || LevelIndex == 11)
                     {
                         // Boss stages are indices 2, 5, 8 and 11, so integer division by 3 maps
                         // them to portraits 0 to 3. A boss balloon sheet holds only one dialog, so
                         // dialogIdx is forced to 0.
-                        t = bossDialogs[LevelIndex / 3];
+                        balloons = bossDialogs[LevelIndex / 3];
                         dialogIdx = 0;
                     }
                     // Each balloon texture is a grid of 19 px lines on a 20 px pitch, with 60 px
@@ -1143,9 +1135,9 @@ namespace NoPainNoBrain.Source
                     // dialogCurrent * 20. For example, dialogIdx 2 and line 1 read from y = 140.
                     // The x offset picks the column: 0 for stage start, 129 for horde start and
                     // 258 for horde end.
-                    SpriteBatch.Draw(t, Jack.Transformation.Position - new Vector2(-10, 40),
+                    SpriteBatch.Draw(balloons, Jack.Transformation.Position - new Vector2(-10, 40),
                     new Rectangle(0, dialogIdx * 60 + dialogCurrent * 20, 129, 19), Color.White, 0,
-                    Vector2.Zero, new Vector2(1.0f, 1.0f), SpriteEffects.None, 0.9f);
+                    Vector2.Zero, Vector2.One, SpriteEffects.None, 0.9f);
 
                 }
                 if (SubState == SubState.HordeDialog)
@@ -1153,14 +1145,14 @@ namespace NoPainNoBrain.Source
 
                     SpriteBatch.Draw(dialogs, Jack.Transformation.Position - new Vector2(-10, 40),
                 new Rectangle(129, dialogIdx * 60 + dialogCurrent * 20, 129, 19), Color.White, 0,
-                Vector2.Zero, new Vector2(1.0f, 1.0f), SpriteEffects.None, 0.1f);
+                Vector2.Zero, Vector2.One, SpriteEffects.None, 0.1f);
                 }
                 if (SubState == SubState.HordeEnd)
                 {
 
                     SpriteBatch.Draw(dialogs, Jack.Transformation.Position - new Vector2(-10, 40),
                 new Rectangle(258, dialogIdx * 60 + dialogCurrent * 20, 129, 19), Color.White, 0,
-                Vector2.Zero, new Vector2(1.0f, 1.0f), SpriteEffects.None, 0.1f);
+                Vector2.Zero, Vector2.One, SpriteEffects.None, 0.1f);
                 }
                 if (SubState == SubState.HordeSpecial || SubState == SubState.BossEnd)
                 {
@@ -1169,7 +1161,7 @@ namespace NoPainNoBrain.Source
                     // position, so it covers the view.
                     SpriteBatch.Draw(cinetics, Core.Camera.Position - new Vector2(200, 100),
                         new Rectangle(400 * (cineticsIndex % 3), 0, 400, 200), Color.White, 0,
-                        Vector2.Zero, new Vector2(1.0f, 1.0f), SpriteEffects.None, 0.1f);
+                        Vector2.Zero, Vector2.One, SpriteEffects.None, 0.1f);
                 }
 
 
@@ -1199,9 +1191,9 @@ namespace NoPainNoBrain.Source
                 Scene.EndScene();
             }
 
-            // Start still ends a running cut-scene. Pause is ignored while a stage ends, before
-            // the first stage starts, and during a restart.
-            if (SubState == SubState.EndLevel || SubState == default(SubState) || SubState == SubState.RestartLevel)
+            // Start still ends a running cut-scene. Pause is ignored while a stage ends, while it
+            // fades in, and during a restart.
+            if (SubState == SubState.EndLevel || SubState == SubState.FadingIn || SubState == SubState.RestartLevel)
             {
                 return;
             }

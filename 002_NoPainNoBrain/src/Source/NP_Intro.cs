@@ -34,10 +34,8 @@ namespace NoPainNoBrain.Source
 
             hero = new AnimSprite("hero");
 
-            Sprite bg1 = new Sprite("intro1");
-            GraphicsElement.Add(bg1);
-            Sprite bg2 = new Sprite("intro2");
-            GraphicsElement.Add(bg2);
+            GraphicsElement.Add(new Sprite("intro1"));
+            GraphicsElement.Add(new Sprite("intro2"));
 
             story = new Sprite("story");
             story.Transformation.Position = new Vector2(25, 250);
@@ -150,13 +148,13 @@ namespace NoPainNoBrain.Source
 
             // Scroll speeds are per millisecond: the story rises 0.012 px/ms (12 px per second)
             // while the backgrounds and hero drift left 0.004 px/ms (4 px per second).
-            story.Transformation.Position -= Vector2.UnitY * .012f * (float)GTime.ElapsedGameTime.Milliseconds;
+            story.Transformation.Position -= Vector2.UnitY * .012f * GTime.ElapsedGameTime.Milliseconds;
 
             foreach (Sprite s in GraphicsElement)
-                s.Transformation.Position -= Vector2.UnitX * .004f * (float)GTime.ElapsedGameTime.Milliseconds;
+                s.Transformation.Position -= Vector2.UnitX * .004f * GTime.ElapsedGameTime.Milliseconds;
 
             // The hero moves with the backgrounds so he stays fixed against the scenery.
-            hero.Transformation.Position -= Vector2.UnitX * .004f * (float)GTime.ElapsedGameTime.Milliseconds;
+            hero.Transformation.Position -= Vector2.UnitX * .004f * GTime.ElapsedGameTime.Milliseconds;
 
             hero.Update();
 

@@ -100,96 +100,96 @@ namespace NoPainNoBrain.Source
             buyGame.Transformation.Position = new Vector2(176.0f, 35.0f);
 
 			// Main
-            List<Button> but = new List<Button>();
+            List<Button> buttons = new List<Button>();
 
 
-			Button tmp = new Button("NewGame");
-            tmp.Transformation.Position = new Vector2(25.0f, 130.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
+			Button button = new Button("NewGame");
+            button.Transformation.Position = new Vector2(25.0f, 130.0f);
+            button.Transformation.LayerDpth = 0.4f;
             // Scripts run in list order: the state changes to "game" first, then the game is saved
             // under "NoPainNoBrain".
-            tmp.ScriptList.Add(ScriptEngine.Get("ChangeState", "game"));
-            tmp.ScriptList.Add(ScriptEngine.Get("SaveGame", "NoPainNoBrain"));
-			but.Add(tmp);
+            button.ScriptList.Add(ScriptEngine.Get("ChangeState", "game"));
+            button.ScriptList.Add(ScriptEngine.Get("SaveGame", "NoPainNoBrain"));
+			buttons.Add(button);
 
-			tmp = new Button("Options");
-            tmp.Transformation.Position = new Vector2(25.0f, 145.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
-			tmp.ScriptList.Add(ScriptEngine.Get("ChangeScreen", "options"));
-			but.Add(tmp);
+			button = new Button("Options");
+            button.Transformation.Position = new Vector2(25.0f, 145.0f);
+            button.Transformation.LayerDpth = 0.4f;
+			button.ScriptList.Add(ScriptEngine.Get("ChangeScreen", "options"));
+			buttons.Add(button);
 
-            tmp = new Button("Credits");
-            tmp.Transformation.Position = new Vector2(25.0f, 160.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
-            tmp.ScriptList.Add(ScriptEngine.Get("ChangeScreen", "credits"));
-            but.Add(tmp);
+            button = new Button("Credits");
+            button.Transformation.Position = new Vector2(25.0f, 160.0f);
+            button.Transformation.LayerDpth = 0.4f;
+            button.ScriptList.Add(ScriptEngine.Get("ChangeScreen", "credits"));
+            buttons.Add(button);
 
-            tmp = new Button("HowToPlay");
-            tmp.Transformation.Position = new Vector2(25.0f, 175.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
-            tmp.ScriptList.Add(ScriptEngine.Get("ChangeScreen", "howtoplay"));
-            but.Add(tmp);
+            button = new Button("HowToPlay");
+            button.Transformation.Position = new Vector2(25.0f, 175.0f);
+            button.Transformation.LayerDpth = 0.4f;
+            button.ScriptList.Add(ScriptEngine.Get("ChangeScreen", "howtoplay"));
+            buttons.Add(button);
 
-            tmp = new Button("BackToTheDashboard");
-            tmp.Transformation.Position = new Vector2(25.0f, 190.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
-            tmp.ScriptList.Add(ScriptEngine.Get("ExitGame"));
-            but.Add(tmp);
+            button = new Button("BackToTheDashboard");
+            button.Transformation.Position = new Vector2(25.0f, 190.0f);
+            button.Transformation.LayerDpth = 0.4f;
+            button.ScriptList.Add(ScriptEngine.Get("ExitGame"));
+            buttons.Add(button);
 
-			this.MenuButtons.Add("main", but);
+			this.MenuButtons.Add("main", buttons);
 
 			// Options
 			option = new Sprite("Options");
 			option.Transformation.Position = new Vector2(25.0f, 130.0f);
 			option.Transformation.Size = 12;
-			but = new List<Button>();
+			buttons = new List<Button>();
 
-			Slider tmp1 = new Slider("Music");
-            tmp1.Transformation.Position = new Vector2(25.0f, 145.0f);
-            tmp1.BarOffset = new Vector2(150.0f, 0.0f);
-            tmp1.Transformation.LayerDpth = 0.4f;
-			but.Add(tmp1);
+			Slider slider = new Slider("Music");
+            slider.Transformation.Position = new Vector2(25.0f, 145.0f);
+            slider.BarOffset = new Vector2(150.0f, 0.0f);
+            slider.Transformation.LayerDpth = 0.4f;
+			buttons.Add(slider);
 
-			tmp1 = new Slider("Sfx");
-            tmp1.Transformation.Position = new Vector2(25.0f, 160.0f);
-            tmp1.BarOffset = new Vector2(150.0f, 0.0f);
-            tmp1.Transformation.LayerDpth = 0.4f;
-			but.Add(tmp1);
+			slider = new Slider("Sfx");
+            slider.Transformation.Position = new Vector2(25.0f, 160.0f);
+            slider.BarOffset = new Vector2(150.0f, 0.0f);
+            slider.Transformation.LayerDpth = 0.4f;
+			buttons.Add(slider);
 
-			tmp = new Button("Back");
-            tmp.Transformation.Position = new Vector2(25.0f, 175.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
-			tmp.ScriptList.Add(ScriptEngine.Get("ChangeScreen", "main"));
-			but.Add(tmp);
+			button = new Button("Back");
+            button.Transformation.Position = new Vector2(25.0f, 175.0f);
+            button.Transformation.LayerDpth = 0.4f;
+			button.ScriptList.Add(ScriptEngine.Get("ChangeScreen", "main"));
+			buttons.Add(button);
 
-            this.MenuButtons.Add("options", but);
+            this.MenuButtons.Add("options", buttons);
 
             // Credits
-            but = new List<Button>();
+            buttons = new List<Button>();
             // Credits, how-to-play and the buy screen each get a single placeholder button, so the
             // base menu always has an entry to select; it has no script, so only B or Back leave
             // those screens.
-            tmp = new Button("Empty");
-            tmp.Transformation.Position = new Vector2(25.0f, 190.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
-            but.Add(tmp);
-            this.MenuButtons.Add("credits", but);
+            button = new Button("Empty");
+            button.Transformation.Position = new Vector2(25.0f, 190.0f);
+            button.Transformation.LayerDpth = 0.4f;
+            buttons.Add(button);
+            this.MenuButtons.Add("credits", buttons);
 
             // How To play
-            but = new List<Button>();
-            tmp = new Button("Empty");
-            tmp.Transformation.Position = new Vector2(25.0f, 190.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
-            but.Add(tmp);
-            this.MenuButtons.Add("howtoplay", but);
+            buttons = new List<Button>();
+            button = new Button("Empty");
+            button.Transformation.Position = new Vector2(25.0f, 190.0f);
+            button.Transformation.LayerDpth = 0.4f;
+            buttons.Add(button);
+            this.MenuButtons.Add("howtoplay", buttons);
 
             //Buy Screen
-            but = new List<Button>();
-            tmp = new Button("Empty");
-            tmp.Transformation.Position = new Vector2(25.0f, 190.0f);
-            tmp.Transformation.LayerDpth = 0.4f;
-            but.Add(tmp);
-            this.MenuButtons.Add("buyscreen", but);
+            buttons = new List<Button>();
+            button = new Button("Empty");
+            button.Transformation.Position = new Vector2(25.0f, 190.0f);
+            button.Transformation.LayerDpth = 0.4f;
+            buttons.Add(button);
+            this.MenuButtons.Add("buyscreen", buttons);
 
 			// Animation
 			hero = new AnimSprite("hero");
@@ -297,7 +297,7 @@ namespace NoPainNoBrain.Source
 			{
 				// The speed is 0.2 pixels per millisecond, so a 16 ms frame moves the hero 3.2
 				// pixels up. Only the Milliseconds part of the elapsed time is used.
-				hero.Transformation.Position -= Vector2.UnitY * 0.2f * (float)GTime.ElapsedGameTime.Milliseconds;
+				hero.Transformation.Position -= Vector2.UnitY * 0.2f * GTime.ElapsedGameTime.Milliseconds;
 
 				if (hero.Transformation.Position.Y <= -25.0f)
 					ready = true;

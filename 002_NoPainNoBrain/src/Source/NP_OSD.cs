@@ -78,9 +78,9 @@ namespace NoPainNoBrain.Source
             // the menu, the game level resets to 0 and the controlling player restarts.
             if (currentSelected == 3)
             {
-                PlayerChar aux = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
+                PlayerChar player = EntityManager.Players[InputManager.ControllingPlayer[0].Value];
                 GlobalVariable = 0;
-                aux.Restart(true);
+                player.Restart(true);
             }
 
             base.OnButtonA(sender, e);

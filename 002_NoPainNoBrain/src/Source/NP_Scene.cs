@@ -39,41 +39,41 @@ namespace NoPainNoBrain.Source
 
             strangeFace = new Sprite("Dialogs/layer6");
 
-            Sprite drink = new Sprite("Dialogs/" + name + "/1");
-            drink.Transformation.Position = new Vector2(285, 95);
-            Dialogs.Add(drink);
+            Sprite dialogPage = new Sprite("Dialogs/" + name + "/1");
+            dialogPage.Transformation.Position = new Vector2(285, 95);
+            Dialogs.Add(dialogPage);
 
-            drink = new Sprite("Dialogs/" + name + "/2");
-            drink.Transformation.Position = new Vector2(285, 95);
-            Dialogs.Add(drink);
+            dialogPage = new Sprite("Dialogs/" + name + "/2");
+            dialogPage.Transformation.Position = new Vector2(285, 95);
+            Dialogs.Add(dialogPage);
 
-            drink = new Sprite("Dialogs/" + name + "/3");
-            drink.Transformation.Position = new Vector2(285, 95);
-            Dialogs.Add(drink);
+            dialogPage = new Sprite("Dialogs/" + name + "/3");
+            dialogPage.Transformation.Position = new Vector2(285, 95);
+            Dialogs.Add(dialogPage);
 
-            drink = new Sprite("Dialogs/" + name + "/4");
-            drink.Transformation.Position = new Vector2(285, 95);
-            Dialogs.Add(drink);
+            dialogPage = new Sprite("Dialogs/" + name + "/4");
+            dialogPage.Transformation.Position = new Vector2(285, 95);
+            Dialogs.Add(dialogPage);
 
-            Strip fix = new Strip("notalk");
-            fix.Duration = new TimeSpan(0, 0, 0, 0, 200);
-            fix.RowIndex = 0;
-            fix.FramesCount = 1;
-            fix.Priority = 0;
-            fix.Size = 64;
-            fix.HoldLastFrame = true;
+            Strip strip = new Strip("notalk");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 200);
+            strip.RowIndex = 0;
+            strip.FramesCount = 1;
+            strip.Priority = 0;
+            strip.Size = 64;
+            strip.HoldLastFrame = true;
 
-            Emily.AddAnimation(fix.Name, fix);
+            Emily.AddAnimation(strip.Name, strip);
 
-            fix = new Strip("talk");
-            fix.Duration = new TimeSpan(0, 0, 0, 0, 150);
-            fix.RowIndex = 1;
-            fix.FramesCount = 2;
-            fix.Priority = 1;
-            fix.Size = 64;
-            fix.Loop = true;
+            strip = new Strip("talk");
+            strip.Duration = new TimeSpan(0, 0, 0, 0, 150);
+            strip.RowIndex = 1;
+            strip.FramesCount = 2;
+            strip.Priority = 1;
+            strip.Size = 64;
+            strip.Loop = true;
 
-            Emily.AddAnimation(fix.Name, fix);
+            Emily.AddAnimation(strip.Name, strip);
 
             Emily.Transformation.Position = new Vector2(332, 59);
             Emily.Transformation.Size = 64;
@@ -100,8 +100,8 @@ namespace NoPainNoBrain.Source
         {
             // Movement scales with elapsed milliseconds, so layers 1 and 2 drift left at 0.07 and
             // 0.1 pixels per ms at any frame rate.
-            BackGrounds[1].Transformation.Position += Vector2.UnitX * -0.07f * (float)GTime.ElapsedGameTime.Milliseconds;
-            BackGrounds[2].Transformation.Position += Vector2.UnitX * -0.1f * (float)GTime.ElapsedGameTime.Milliseconds;
+            BackGrounds[1].Transformation.Position += Vector2.UnitX * -0.07f * GTime.ElapsedGameTime.Milliseconds;
+            BackGrounds[2].Transformation.Position += Vector2.UnitX * -0.1f * GTime.ElapsedGameTime.Milliseconds;
 
             // Once a layer reaches x 0 it jumps back to 77 or 106 for an endless parallax loop;
             // this assumes the art repeats at that width.

@@ -32,7 +32,7 @@ namespace NoPainNoBrain.Source
         {
             hero = new AnimSprite("hero");
             start = new Sprite("push_start");
-            start.Transformation.Position = new Vector2(096 + 48, 180);
+            start.Transformation.Position = new Vector2(96 + 48, 180);
 
             current = TimeSpan.Zero;
 
