@@ -72,7 +72,7 @@ namespace Ultima.Manager
                 {
                     PIndex = (PlayerIndex)ControllingPlayer[u];
                     cGamePadState[PIndex] = GamePad.GetState(PIndex);
-                    CurrentState = GamePad.GetState(PIndex);
+                    CurrentState = cGamePadState[PIndex];
                     PreviousState = pGamePadState[PIndex];
 
                     // Fires only on the connected-to-disconnected edge, so a pad that was never
